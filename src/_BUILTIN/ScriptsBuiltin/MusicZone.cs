@@ -1,0 +1,38 @@
+using UnityEngine;
+
+public class MusicZone : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+	
+	void OnTriggerEnter (Collider other)
+	{
+		if (Utils.GetPlayer( other.gameObject ) != null)
+		{
+			MusicManager.Get().AddMusic(music, priority);	
+		}
+	}
+	
+	void OnTriggerExit (Collider other)
+	{
+		if (Utils.GetPlayer( other.gameObject ) != null)
+		{
+			MusicManager.Get().RemoveMusic(music);	
+		}
+	}
+	
+	void OnDisable () {
+		if( GameObject.FindGameObjectWithTag("MusicManager") != null ){
+			MusicManager.Get().RemoveMusic(music);
+		}
+	}
+	public AudioClip music;
+	public int priority = 1;
+}

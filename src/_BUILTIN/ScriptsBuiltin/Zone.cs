@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Zone : MonoBehaviour
+{
+  public bool   needsMap;
+}
