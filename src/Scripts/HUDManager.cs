@@ -351,7 +351,7 @@ public class HUDManager : MonoBehaviour
 				Utils.OutlinedLabel(new Rect(0,0.002f*w, 0.875f*w,0.05f*w), GetPlayerActionName(playerAction,playerActionObject));
 				DrawTextureCenter(0.9f, 0.039f, 0.025f, actionIcon);
 			}
-			else if(playerScript.GetState() == MainCharacterControl.State.Default ||
+			else if(playerScript.GetState() == MainCharacterControl.State.Run ||
 					playerScript.GetState() == MainCharacterControl.State.Slash)
 				DrawItem(SaveData.controls.primary, new Vector3(0.9f, 0.039f, 0.025f), new Rect(0.85f*w, 0.015f*w, 0.037f*w, 0.03f*w));
 			

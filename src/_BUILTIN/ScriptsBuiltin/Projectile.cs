@@ -120,7 +120,7 @@ public class Projectile : MonoBehaviour
           if (echo)
           {
             MainCharacterControl mcc = echo.GetComponent<MainCharacterControl>();
-            mcc.Damage(1, v0.normalized * 7.0f);
+            mcc.Damage(1, v0.normalized * 7.0f, -1, "arrow");
           }
           else
           {
@@ -171,7 +171,7 @@ public class Projectile : MonoBehaviour
             }
             else if ((ennemy = Utils.GetPlayer(c.gameObject)) != null)
             {
-              ennemy.GetComponent<MainCharacterControl>().Damage(1, (ennemy.transform.position - transform.position).normalized * 15.0f, Time.frameCount);
+              ennemy.GetComponent<MainCharacterControl>().Damage(1, (ennemy.transform.position - transform.position).normalized * 15.0f, Time.frameCount, "bomb");
             }
             else if (c.tag == "Breakable")
             {

@@ -7,6 +7,8 @@ using Object = UnityEngine.Object;
 
 public class Utils
 {
+	public enum Language { French = 0, English = 1 }
+
     public static string[] possibleLevels = new string[] { "thiefGuild", "zephyrIsland", "eagleIsland", "pirateWarehouse" };
 	
 	private static LayerMask baseMask = 1 << 2 |
@@ -741,22 +743,32 @@ public class Utils
 		return b;
 	}
 	
+	public static bool PadButton(Rect r, string label)
+	{
+		return PadButton(r, label, 0, 0, false);
+	}
+
+	public static bool PadButton(Rect r, string label, int id, int padSelect)
+	{
+		return PadButton(r, label, id, padSelect, false);
+	}
+
 	public static bool PadButton(Rect r, string label, int id, int padSelect, bool padClick)
 	{
 		bool isSelected = id == padSelect;
 
-		GUI.Button(r, label, isSelected ? GUI.skin.GetStyle("PadHoverButton") : GUI.skin.GetStyle("PadButton"));
+		bool clicked = GUI.Button(r, label, isSelected ? GUI.skin.GetStyle("PadHoverButton") : GUI.skin.GetStyle("PadButton"));
 		
-		return isSelected && padClick;
+		return clicked || (isSelected && padClick);
 	}
 
 	public static bool PadToggle(Rect r, bool toggle, string label, int id, int padSelect, bool padClick)
 	{
 		bool isSelected = id == padSelect;
 		
-		GUI.Toggle(r, toggle, label, isSelected ? GUI.skin.GetStyle("PadHoverButton") : GUI.skin.GetStyle("PadButton"));
+		bool clicked = GUI.Toggle(r, toggle, label, isSelected ? GUI.skin.GetStyle("PadHoverButton") : GUI.skin.GetStyle("PadButton")) != toggle;
 		
-		return isSelected && padClick;
+		return clicked || (isSelected && padClick);
 	}
 	
 	public static void SmoothNormals(GameObject g)
@@ -932,5 +944,18 @@ public class Utils
 			g.rigidbody.velocity = new Vector3(UnityEngine.Random.Range(-3.0f, 3.0f), 3, UnityEngine.Random.Range(-3.0f, 3.0f));
 			g.GetComponent<PickableItem>().registerDestruction = false;
 		}
+	}
+}
+
+public static class GameObjectExtensions
+{
+	public static GameObject GetTopParent(this GameObject o)
+	{
+		return Utils.GetTopParent(o);
+	}
+
+	public static GameObject GetUpperTaggedObject(this GameObject o)
+	{
+		return Utils.GetUpperTaggedObject(o);
 	}
 }

@@ -1,0 +1,14 @@
+public enum Action
+{
+	None,
+	Save,
+	Speak,
+	Look,
+	OpenDoor,
+	OpenSwitch,
+	ActivateEnergySource,
+	OpenChest,
+	Swim,
+	Turtle,
+	LoadLevel
+}
