@@ -4,6 +4,7 @@ public class TrailFader : MonoBehaviour
 {
 	private float fade;
 	private Material mat;
+	private float alpha0;
 	public bool alphaPostMultiply;
 	public bool temporaryTrail;
 
@@ -11,6 +12,7 @@ public class TrailFader : MonoBehaviour
 	{
 		fade = 1.0f;
 		mat = GetComponent<TrailRenderer>().material;
+		alpha0 = mat.GetColor("_TintColor").a;
 	}
 	
 	void Update ()
@@ -30,7 +32,7 @@ public class TrailFader : MonoBehaviour
 		Color mainColor = mat.GetColor("_TintColor");
 		float alpha = fade;
 		if (alphaPostMultiply)
-			alpha *= mainColor.a;
+			alpha *= alpha0;
 		mat.SetColor("_TintColor", new Color(mainColor.r, mainColor.g, mainColor.b, alpha)); 
 	}
 	
