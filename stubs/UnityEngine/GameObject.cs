@@ -87,9 +87,9 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			string[] parts = name.Split(new char[] { '/' }, 2);
+			string[] parts = name.TrimStart('/').Split(new char[] { '/' }, 2);
 			foreach (GameObject g in SceneObjects)
-				if (!g.destroyed && g.name == parts[0] && g.activeInHierarchy) {
+				if (!g.destroyed && g.name == parts[0] && g.activeInHierarchy && (!name.StartsWith("/") || g.transform.parent == null)) {
 					if (parts.Length == 1) return g;
 					Transform t = g.transform.Find(parts[1]);
 					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;

@@ -48,6 +48,7 @@ public class Scene005_heroSleeps : MonoBehaviour
 
         this.player.transform.position = GameObject.Find("zephyrIsland/frame_heroStart").transform.position; 
         this.player.transform.rotation = GameObject.Find("zephyrIsland/frame_heroStart").transform.rotation; 
+        Utils.SetActiveCamera(this.mainCamera);
         this.mainCamera.GetComponent<MouseCameraControl>().InitPosition();
         MasterManager.Get().GetComponent<DialogPlayer>().Play("talGetLink");
     }
