@@ -17,6 +17,10 @@ public class Laser : Mechanics {
 		ps = GetComponentInChildren<ParticleSystem>();
 	}
 
+	void Awake() {
+		Init(string.Empty);
+	}
+
 	public override void Switch() {
 		b[0].enabled = !b[0].enabled;
 		b[1].enabled = b[0].enabled;
