@@ -1,0 +1,86 @@
+using UnityEngine;
+using System.Linq;
+using Xunit;
+
+// J16: pickups in a level, with the hero spawned where the level's spawn point is.
+public class J16PickupTests : GameTest
+{
+	static GameObject Place(GameObject level, string prefab, Vector3 pos)
+	{
+		GameObject g = (GameObject)Object.Instantiate(Resources.Load(prefab), pos, Quaternion.identity);
+		g.transform.parent = level.transform;
+		return g;
+	}
+
+	static GameObject Collectible(GameObject level, string name, CollectibleItem.CollectibleType type, int money, Vector3 pos)
+	{
+		GameObject g = new GameObject(name);
+		g.transform.parent = level.transform;
+		g.transform.position = pos;
+		g.AddComponent<SphereCollider>().isTrigger = true;
+		new GameObject("mesh").AddComponent<MeshRenderer>().transform.parent = g.transform;
+		CollectibleItem c = g.AddComponent<CollectibleItem>();
+		c.nameItem = name;
+		c.type = type;
+		c.money = money;
+		return g;
+	}
+
+	static void Level(string scene)
+	{
+		Program.FillScene(scene);
+		if (scene != "eagleIsland") return;
+		GameObject level = new GameObject("eagleIsland");
+		level.SetActive(false);
+		GameObject spawn = new GameObject("spawn");
+		spawn.tag = "PlayerSpawn";
+		spawn.transform.parent = level.transform;
+		GameObject ground = new GameObject("ground");
+		ground.transform.parent = level.transform;
+		ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+		ground.transform.position = new Vector3(0, -0.5f, 0);
+		Place(level, "Prefabs/Items/arrows", new Vector3(0, 0.2f, 2));
+		Collectible(level, "blueFlower", CollectibleItem.CollectibleType.Flower, 5, new Vector3(0, 0.5f, 4));
+		Collectible(level, "guildPainting", CollectibleItem.CollectibleType.Painting, 100, new Vector3(0, 0.5f, 6));
+		level.SetActive(true);
+	}
+
+	static void WalkToDialog(string line)
+	{
+		EngineHost.SetAxis("Vertical", 1);
+		for (int i = 0; i < 120 && !EngineHost.GuiTexts.Contains(line); i++) Frames(1);
+		EngineHost.SetAxis("Vertical", 0);
+		Assert.Contains(line, EngineHost.GuiTexts);
+		Press("Fire1");
+		Frames(5);
+	}
+
+	[Fact]
+	public void HeroPicksArrowsAFlowerAndAPaintingOnceEach()
+	{
+		EngineHost.SceneLoading = Level;
+		Application.LoadLevel("titleMenu");
+		Frames(2);
+		StoryManager.Get().LoadLevel("eagleIsland");
+		Frames(90);
+		int ammo = SaveData.hero.items[2].ammo, money = SaveData.hero.money;
+
+		WalkToDialog("Arrows.");
+		Assert.Equal(ammo + 5, SaveData.hero.items[2].ammo);
+		WalkToDialog("A blue flower for my collection.");
+		Assert.Equal(1, SaveData.flowers["blueFlower"]);
+		WalkToDialog("A painting of the guild! It is worth a lot.");
+		Assert.Equal("collected", SaveData.paintings["guildPainting"]);
+		Assert.Equal(money + 105, SaveData.hero.money);
+		Assert.Contains("Money +100", EngineHost.GuiTexts);
+
+		StoryManager.Get().LoadLevel("eagleIsland");
+		Frames(90);
+		Assert.Null(GameObject.Find("eagleIsland/arrows(Clone)"));
+		Assert.Empty(Object.FindObjectsOfType<CollectibleItem>());
+		EngineHost.SetAxis("Vertical", 1);
+		Frames(120);
+		Assert.Equal(ammo + 5, SaveData.hero.items[2].ammo);
+		Assert.Equal(money + 105, SaveData.hero.money);
+	}
+}
