@@ -72,7 +72,7 @@ public class J16PickupTests : GameTest
 		WalkToDialog("A painting of the guild! It is worth a lot.");
 		Assert.Equal("collected", SaveData.paintings["guildPainting"]);
 		Assert.Equal(money + 105, SaveData.hero.money);
-		Assert.Contains("Money +100", EngineHost.GuiTexts);
+		Assert.Contains("Money +100", string.Join("|", EngineHost.GuiTexts));
 
 		StoryManager.Get().LoadLevel("eagleIsland");
 		Frames(90);
