@@ -83,4 +83,69 @@ public class J16PickupTests : GameTest
 		Assert.Equal(ammo + 5, SaveData.hero.items[2].ammo);
 		Assert.Equal(money + 105, SaveData.hero.money);
 	}
+
+	[Fact]
+	public void KeyedChestOpensOnlyOnceItsKeyIsFoundAndDropsItsLoot()
+	{
+		EngineHost.SceneLoading = scene => {
+			Program.FillScene(scene);
+			if (scene != "eagleIsland") return;
+			GameObject level = new GameObject("eagleIsland");
+			level.SetActive(false);
+			new GameObject("spawn") { tag = "PlayerSpawn" }.transform.parent = level.transform;
+			GameObject ground = new GameObject("ground");
+			ground.transform.parent = level.transform;
+			ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+			ground.transform.position = new Vector3(0, -0.5f, 0);
+			Place(level, "Prefabs/Items/captainKey", new Vector3(0, 0.5f, -3)).GetComponent<PickableItem>().nameItem = "robotKey";
+			GameObject chest = new GameObject("chest");
+			chest.transform.parent = level.transform;
+			chest.transform.position = new Vector3(0, 0.5f, 4);
+			chest.AddComponent<BoxCollider>();
+			GameObject zone = new GameObject("zone") { tag = "Chest" };
+			zone.transform.parent = chest.transform;
+			zone.transform.position = new Vector3(0, 0.5f, 4);
+			BoxCollider z = zone.AddComponent<BoxCollider>();
+			z.size = new Vector3(2, 2, 3);
+			z.isTrigger = true;
+			new GameObject("lid").AddComponent<Animation>().transform.parent = chest.transform;
+			chest.transform.Find("lid").GetComponent<Animation>().clips = "open 0.5";
+			Chest c = chest.AddComponent<Chest>();
+			c.loot = "blueMagnetite";
+			c.key = "robotKey";
+			c.anim = "open";
+			level.SetActive(true);
+		};
+		Application.LoadLevel("titleMenu");
+		Frames(2);
+		StoryManager.Get().LoadLevel("eagleIsland");
+		Frames(90);
+		int money = SaveData.hero.money;
+		Chest chest = Object.FindObjectOfType<Chest>();
+		EngineHost.SetAxis("Vertical", 1);
+		Frames(60);
+		EngineHost.SetAxis("Vertical", 0);
+		Frames(2);
+		Assert.Equal(Action.OpenChest, GameObject.FindGameObjectWithTag("Player").GetComponent<MainCharacterControl>().action);
+		Press("Fire1");
+		Frames(90);
+		Assert.False(chest.IsOpened());
+
+		EngineHost.SetAxis("Vertical", -1);
+		for (int i = 0; i < 200 && !SaveData.inventory.ContainsKey("robotKey"); i++) Frames(1);
+		EngineHost.SetAxis("Vertical", 0);
+		Frames(2);
+		Assert.Contains("A robot key.", EngineHost.GuiTexts);
+		Press("Fire1");
+		EngineHost.SetAxis("Vertical", 1);
+		Frames(120);
+		EngineHost.SetAxis("Vertical", 0);
+		Frames(2);
+		Press("Fire1");
+		Frames(90);
+		Assert.Contains("Blue magnetite! It's worth 10.", EngineHost.GuiTexts);
+		Assert.True(chest.IsOpened());
+		Assert.Equal(money + 10, SaveData.hero.money);
+		Assert.Equal("opened", SaveData.items["eagleIsland/chest"]);
+	}
 }

@@ -1811,7 +1811,7 @@ public class MainCharacterControl : MonoBehaviour {
 		}
 		if(action == Action.OpenChest) {
 			Chest chest = actionObject.transform.parent.gameObject.GetComponent<Chest>();
-			if(chest.key == "")
+			if(chest.key == "" || SaveData.story.ContainsKey(chest.key + "Found"))
 				chest.Open();
 		}
 		if(action == Action.Swim) {
