@@ -87,4 +87,40 @@ public class J15MechanicsTests : GameTest
 		Assert.True(door2.IsOpened());
 		Assert.True(door2.transform.Find("mesh").position.x > 2f);
 	}
+
+	[Fact]
+	public void LaserHurtsTheHeroUntilAPoweredSwitchTurnsItOff()
+	{
+		Play(level => {
+			GameObject es = Box("energySource", level, new Vector3(0, 1, -2), new Vector3(2, 2, 2), true, "EnergySource");
+			GameObject capsule = new GameObject("capsule");
+			capsule.transform.parent = es.transform;
+			capsule.AddComponent<SkinnedMeshRenderer>();
+			capsule.AddComponent<ParticleSystem>();
+			GameObject sw = SwitchAt(level, new Vector3(0, 1, -2));
+			sw.GetComponent<Switch>().type = Switch.SwitchType.Auto;
+			es.AddComponent<EnergySource>().switches.Add(sw);
+			GameObject laser = Box("laser", level, new Vector3(0, 1, 3), new Vector3(4, 2, 0.4f), true);
+			laser.AddComponent<BoxCollider>().isTrigger = true;
+			GameObject beam = new GameObject("beam");
+			beam.transform.parent = laser.transform;
+			beam.AddComponent<MeshRenderer>();
+			beam.AddComponent<ParticleSystem>();
+			laser.AddComponent<Laser>().switches.Add(sw);
+		});
+		float life = SaveData.hero.life;
+		Walk("Vertical", 1, 60);
+		Assert.Equal(life - 1, SaveData.hero.life);
+		Assert.True(Hero().transform.position.z < 3f);
+
+		Walk("Vertical", -1, 90);
+		Assert.Equal(Action.ActivateEnergySource, Hero().GetComponent<MainCharacterControl>().action);
+		Press("Fire1");
+		Frames(10);
+		Assert.True(Object.FindObjectOfType<EnergySource>().isOn);
+		Assert.False(Object.FindObjectOfType<Laser>().mr.enabled);
+		Walk("Vertical", 1, 120);
+		Assert.True(Hero().transform.position.z > 4f);
+		Assert.Equal(life - 1, SaveData.hero.life);
+	}
 }
