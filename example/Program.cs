@@ -20,7 +20,10 @@ public static class Program
 			TitleMenuManager title = new GameObject("titleMenuManager").AddComponent<TitleMenuManager>();
 			title.skin = (GUISkin)Resources.Load("GUISkins/basicTheme", typeof(GUISkin));
 		} else if (scene == "titleMenu") {
+			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Utils/mainCamera"));
 			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
+		} else if (scene == "credits") {
+			UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Utils/mainCamera"));
 		}
 	}
 

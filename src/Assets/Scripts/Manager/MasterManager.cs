@@ -217,7 +217,7 @@ public class MasterManager : MonoBehaviour
 			NotificationManager.Get().AddNotif(globalLocalization.GetLine("godMode"));
 
 			SaveData.hero.EnableMission("thePirateWarehouse");
-			SaveData.story.Add("redMagnetiteFound", "");
+			SaveData.story["redMagnetiteFound"] = "";
 			SaveData.hero.MissionComplete("thePirateWarehouse");
 
 			SaveData.story["aqualumsMap"] = "Found";
