@@ -48,7 +48,7 @@ public static class Program
 				break;
 			case "click":
 				if (!EngineHost.Click(arg)) Console.WriteLine("no control shows \"" + arg + "\"");
-				EngineHost.Step();
+				EngineHost.Step(2);
 				break;
 			case "screen": Console.WriteLine(EngineHost.Screen()); break;
 			case "quit": return;
