@@ -1,5 +1,6 @@
-// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; no state machine runs.
+// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve]; ..." plays the first state whose parameter holds, sends its events and sets its curves (1 inside the window).
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -29,6 +30,9 @@ namespace UnityEngine
 		Table table;
 		string state;
 		public float speed = 1f;
+		public string states;
+		string playing;
+		float played;
 		public bool stabilizeFeet;
 		public Avatar avatar;
 		public float feetPivotActive;
@@ -55,6 +59,45 @@ namespace UnityEngine
 		{
 			float v;
 			return Values().values.TryGetValue(name, out v) ? v : 0f;
+		}
+
+		string[] Find(string name)
+		{
+			foreach (string entry in states.Split(';'))
+			{
+				string[] w = entry.Trim().Split(' ', System.StringSplitOptions.RemoveEmptyEntries);
+				string[] cond = w.Length > 2 ? w[1].Split('=') : null;
+				if (cond != null && (name != null ? w[0] == name : Get(cond[0]) == Num(cond[1]))) return w;
+			}
+			return null;
+		}
+
+		static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		void Curves(string[] w, float from, float to)
+		{
+			for (int i = 3; i < w.Length; i++)
+			{
+				string[] tm = w[i].Split(':');
+				string[] window = tm[0].Split('-');
+				if (window.Length == 2)
+					Values().values[tm[1]] = to >= Num(window[0]) && to < Num(window[1]) ? 1f : 0f;
+				else if (from >= 0f && Num(tm[0]) > from && Num(tm[0]) <= to)
+					gameObject.SendMessage(tm[1], null, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		internal override void EngineFrame(float deltaTime)
+		{
+			if (string.IsNullOrEmpty(states)) return;
+			string[] w = Find(null);
+			if (playing != null && (w == null || w[0] != playing)) { Curves(Find(playing), -1f, -1f); playing = null; }
+			if (w == null) return;
+			if (playing == null) { playing = w[0]; played = 0f; }
+			state = w[0];
+			Curves(w, played, played += deltaTime * speed);
+			string[] after = Find(null);
+			if (after == null || after[0] != playing) { Curves(w, -1f, -1f); playing = null; }
 		}
 
 		public void SetBool(string name, bool value) { Values().values[name] = value ? 1f : 0f; }
