@@ -2432,7 +2432,7 @@ public class MainCharacterControl : MonoBehaviour {
 		}
 		float timePourcentage = timeSinceDown[(int)secOrTert] / SaveData.hero.items[(int)secOrTert].charge;
 		timePourcentage = Mathf.Clamp(timePourcentage, 0f, 1f);
-		float proximityFactor = (int) mainCamera.GetComponent<MouseCameraControl>().proximityFactor;
+		float proximityFactor = mainCamera.GetComponent<MouseCameraControl>().proximityFactor;
 		if(showTarget && timePourcentage > 0.5f && proximityFactor > 0.5f)
 			proximityFactor = 0.5f;
 		globalAlphaFactor = Mathf.Lerp(globalAlphaFactor, proximityFactor, Time.deltaTime * 20f);

@@ -1,0 +1,106 @@
+using UnityEngine;
+using Xunit;
+
+public class J11HeroMoveTests : GameTest
+{
+	// A level as StoryManager fills it: the master manager loads it, places the main camera and the hero on a floor at the spawn point.
+	internal static MainCharacterControl SpawnHero()
+	{
+		EngineHost.SceneLoading = scene => {
+			if (scene != "thiefGuild") return;
+			Box("floor", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
+			new GameObject("spawn").tag = "PlayerSpawn";
+		};
+		Application.LoadLevel("thiefGuild");
+		Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
+		Frames(150);
+		return GameObject.FindGameObjectWithTag("Player").GetComponent<MainCharacterControl>();
+	}
+
+	internal static GameObject Box(string name, Vector3 position, Vector3 size, string tag = null, bool trigger = false)
+	{
+		GameObject go = new GameObject(name);
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.size = size;
+		box.isTrigger = trigger;
+		go.transform.position = position;
+		if (tag != null) go.tag = tag;
+		return go;
+	}
+
+	// A sea over a deep floor in front of the hero: the Water trigger's transform is the surface.
+	internal static void Sea()
+	{
+		Object.Destroy(GameObject.Find("floor"));
+		Box("shore", new Vector3(0, -0.5f, -45), new Vector3(100, 1, 100));
+		Box("seaBed", new Vector3(0, -5.5f, 30), new Vector3(100, 1, 50)).layer = 4;
+		GameObject sea = Box("sea", new Vector3(0, 0, 30), new Vector3(100, 6, 50), "Water", true);
+		sea.GetComponent<BoxCollider>().center = new Vector3(0, -3, 0);
+		sea.layer = 4;
+	}
+
+	[Fact]
+	public void HeroRunsJumpsClimbsUntilItsForceRunsOutAndFalls()
+	{
+		MainCharacterControl hero = SpawnHero();
+		Box("wall", new Vector3(0, 30, 3), new Vector3(10, 60, 1), "Climbable");
+		EngineHost.SetAxis("Vertical", 1f);
+		Frames(20);
+		Assert.Equal(MainCharacterControl.State.Run, hero.GetState());
+		Assert.InRange(hero.transform.position.z, 1f, 2.3f);
+		EngineHost.Press("Jump");
+		Frames(10);
+		EngineHost.Release("Jump");
+		Frames(60);
+		Assert.Equal(MainCharacterControl.State.Climb, hero.GetState());
+		float height = hero.transform.position.y;
+		Frames(60);
+		Assert.True(hero.transform.position.y > height + 2f);
+		Assert.True(SaveData.hero.climbForce < SaveData.hero.climbForceMax - 1f);
+		Frames(420);
+		Assert.Equal(0f, SaveData.hero.climbForce);
+		Assert.NotEqual(MainCharacterControl.State.Climb, hero.GetState());
+		Frames(200);
+		Assert.Equal(0f, hero.transform.position.y, 1);
+		EngineHost.SetAxis("Vertical", 0f);
+		EngineHost.SetAxis("Horizontal", 1f);
+		Frames(30);
+		Assert.True(hero.transform.position.x > 1f);
+		Assert.True(hero.meshTransform.forward.x > 0.9f);
+	}
+
+	[Fact]
+	public void HeroSwimsWhenAllowedAndOtherwiseDrownsBackToTheShore()
+	{
+		MainCharacterControl hero = SpawnHero();
+		Sea();
+		SaveData.hero.swimEnabled = true;
+		EngineHost.SetAxis("Vertical", 1f);
+		Frames(150);
+		Assert.Equal(MainCharacterControl.State.Swim, hero.GetState());
+		Assert.True(hero.transform.position.y > -2.5f);
+		SaveData.hero.swimEnabled = false;
+		hero.SetRunState();
+		EngineHost.SetAxis("Vertical", 0f);
+		Frames(20);
+		Assert.Equal(MainCharacterControl.State.Drown, hero.GetState());
+		Frames(200);
+		Assert.Equal(MainCharacterControl.State.Run, hero.GetState());
+		Assert.True(hero.transform.position.z < 10f);
+		Assert.Equal(0f, hero.transform.position.y, 1);
+	}
+
+	[Fact]
+	public void HeroRidesAMovingPlatform()
+	{
+		MainCharacterControl hero = SpawnHero();
+		Object.Destroy(GameObject.Find("floor"));
+		GameObject platform = Box("platform", new Vector3(0, -0.5f, 0), new Vector3(4, 1, 4), "MovingPlatform");
+		for (int i = 0; i < 60; i++) {
+			platform.transform.position += new Vector3(0.05f, 0, 0);
+			Frames(1);
+		}
+		Assert.Equal(3f, hero.transform.position.x, 0);
+		Assert.Equal(0f, hero.transform.position.y, 1);
+	}
+}
