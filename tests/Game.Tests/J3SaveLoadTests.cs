@@ -17,7 +17,7 @@ public class J3SaveLoadTests : GameTest
 		SaveData.inventory["egg"] = 1;
 		Frames(60);
 		// what a save point's action does (MainCharacterControl.ContextualAction)
-		Camera.main.GetComponent<MouseCameraControl>().TakeScreenshot();
+		GameObject.FindGameObjectWithTag("MainCamera").GetComponent<MouseCameraControl>().TakeScreenshot();
 		MenuManager.Get().RunSaveMenu();
 		Frames(2);
 		Assert.Equal(5, EngineHost.GuiTexts.Count(t => t == "Empty slot"));
