@@ -253,10 +253,11 @@ public class DayManager : MonoBehaviour {
 		moon.transform.position -= moon.transform.forward * moonDistance;
 		moon.transform.localScale = new Vector3(moonScale, moonScale, moonScale);
 		
-		sunMaxIntensity = Mathf.Lerp(sky.sunMaxIntensity, localSky.sunMaxIntensity, localSkyBlend);
-		sunMaxBackIntensity = Mathf.Lerp(sky.sunMaxBackIntensity, localSky.sunMaxBackIntensity, localSkyBlend);
-		moonMaxIntensity = Mathf.Lerp(sky.moonMaxIntensity, localSky.moonMaxIntensity, localSkyBlend);
-		moonMaxBackIntensity = Mathf.Lerp(sky.moonMaxBackIntensity, localSky.moonMaxBackIntensity, localSkyBlend);
+		SkyPreset local = localSky ? localSky : sky;
+		sunMaxIntensity = Mathf.Lerp(sky.sunMaxIntensity, local.sunMaxIntensity, localSkyBlend);
+		sunMaxBackIntensity = Mathf.Lerp(sky.sunMaxBackIntensity, local.sunMaxBackIntensity, localSkyBlend);
+		moonMaxIntensity = Mathf.Lerp(sky.moonMaxIntensity, local.moonMaxIntensity, localSkyBlend);
+		moonMaxBackIntensity = Mathf.Lerp(sky.moonMaxBackIntensity, local.moonMaxBackIntensity, localSkyBlend);
 
 		float baseIntensity = sunMaxIntensity * moonMaxIntensity / (sunMaxIntensity + moonMaxIntensity);
 		float baseBackIntensity = sunMaxBackIntensity * moonMaxBackIntensity / (sunMaxBackIntensity + moonMaxBackIntensity);
@@ -277,15 +278,15 @@ public class DayManager : MonoBehaviour {
 		
 		Color sunColor = Color.Lerp(sky.sunDayLightColor, sky.sunDawnLightColor, blendDawn);
 		sunColor = Color.Lerp(sunColor, sky.sunDuskLightColor, blendDusk);
-		Color localSunColor = Color.Lerp(localSky.sunDayLightColor, localSky.sunDawnLightColor, blendDawn);
-		localSunColor = Color.Lerp(localSunColor, localSky.sunDuskLightColor, blendDusk);
+		Color localSunColor = Color.Lerp(local.sunDayLightColor, local.sunDawnLightColor, blendDawn);
+		localSunColor = Color.Lerp(localSunColor, local.sunDuskLightColor, blendDusk);
 		sunLight.color = Color.Lerp(sunColor, localSunColor, localSkyBlend);
 		
 		Color moonColor = Color.Lerp(Color.white, sky.moonLightColor, blend);
-		Color localMoonColor = Color.Lerp(Color.white, localSky.moonLightColor, blend);
+		Color localMoonColor = Color.Lerp(Color.white, local.moonLightColor, blend);
 		moonLight.color = Color.Lerp(moonColor, localMoonColor, localSkyBlend);
 		
-		sunMaterial.color = Color.Lerp(sky.sunColor, localSky.sunColor, localSkyBlend);
-		moonMaterial.color = Color.Lerp(sky.moonColor, localSky.moonColor, localSkyBlend);
+		sunMaterial.color = Color.Lerp(sky.sunColor, local.sunColor, localSkyBlend);
+		moonMaterial.color = Color.Lerp(sky.moonColor, local.moonColor, localSkyBlend);
 	}
 }
