@@ -23,31 +23,42 @@ public class J17DayNightTests : GameTest
 	static Light SunLight(DayManager day) { return day.transform.Find("sun").GetComponent<Light>(); }
 	static Light MoonLight(DayManager day) { return day.transform.Find("moon").GetComponent<Light>(); }
 
-	internal static void EnterLevel(string level)
+	// Enters a level through the story manager; the level holds a ground and a spawn point, where the hero is put.
+	internal static GameObject EnterLevel(string level)
 	{
+		EngineHost.SceneLoading = scene => {
+			Program.FillScene(scene);
+			if (scene != level) return;
+			GameObject ground = new GameObject(level);
+			ground.tag = "Level";
+			ground.AddComponent<BoxCollider>().size = new Vector3(4000f, 1f, 4000f);
+			ground.transform.position = new Vector3(0f, -0.5f, 0f);
+			GameObject spawn = new GameObject("spawn");
+			spawn.tag = "PlayerSpawn";
+			spawn.transform.parent = ground.transform;
+			spawn.transform.position = new Vector3(300f, 0f, 0f);
+		};
 		Application.LoadLevel("titleMenu");
 		Frames(1);
 		StoryManager.Get().LoadLevel(level);
 		while (GameManager.GetGameState() != GameManager.GameState.Running) Frames(1);
 		Frames(1);
-	}
-
-	internal static GameObject Hero(Vector3 position)
-	{
-		GameObject hero = new GameObject("heroRoot");
-		hero.tag = "Player";
-		GameObject collider = new GameObject("heroCollider");
-		collider.AddComponent<CapsuleCollider>();
-		collider.transform.parent = hero.transform;
-		hero.transform.position = position;
-		return hero;
+		return GameObject.FindGameObjectWithTag("Player");
 	}
 
 	[Fact]
 	public void ADayPassesThroughDawnNoonDuskAndNight()
 	{
 		DayManager day = StartDay();
-		Assert.Equal(60f, day.period);
+		GameObject lantern = new GameObject("lantern");
+		GameObject light = new GameObject("light");
+		light.AddComponent<Light>();
+		light.transform.parent = lantern.transform;
+		GameObject fireflies = new GameObject("particles");
+		fireflies.AddComponent<ParticleSystem>();
+		fireflies.transform.parent = lantern.transform;
+		lantern.AddComponent<Lantern>();
+		day.period = 12f;
 
 		RunUntil(day, 0.25f);
 		Assert.Equal(1f, day.GetDawnFactor(), 2);
@@ -58,6 +69,8 @@ public class J17DayNightTests : GameTest
 		Assert.Equal(0f, day.GetDawnFactor(), 4);
 		Assert.Equal(1f, SunLight(day).intensity);
 		Assert.Equal(0f, MoonLight(day).intensity);
+		Assert.Equal(0f, light.light.intensity);
+		Assert.Equal(0f, fireflies.particleSystem.emissionRate);
 		Near(new Color(0.4f, 0.4f, 0.4f, 1f), RenderSettings.ambientLight);
 		Near(new Color(0.7f, 0.8f, 0.9f, 1f), RenderSettings.fogColor);
 
@@ -69,13 +82,16 @@ public class J17DayNightTests : GameTest
 		Assert.Equal(0f, day.GetDuskFactor(), 4);
 		Assert.Equal(0f, SunLight(day).intensity);
 		Assert.Equal(0.3f, MoonLight(day).intensity, 4);
+		Assert.Equal(1f, light.light.intensity);
+		Assert.Equal(3f, fireflies.particleSystem.emissionRate);
 		Near(new Color(0.1f, 0.1f, 0.2f, 1f), RenderSettings.ambientLight);
 	}
 
 	[Fact]
 	public void SkyZoneBlendsItsPresetAsTheHeroNearsItsCentre()
 	{
-		DayManager day = StartDay();
+		GameObject hero = EnterLevel("zephyrIsland");
+		DayManager day = DayManager.Get();
 		day.normalizedTime = 0.5f;
 		GameObject localSky = new GameObject("localSky");
 		SkyPreset preset = localSky.AddComponent<SkyPreset>();
@@ -86,7 +102,6 @@ public class J17DayNightTests : GameTest
 		zone.GetComponent<SphereCollider>().radius = 1f;
 		zone.transform.localScale = new Vector3(100f, 100f, 100f);
 		zone.AddComponent<SkyZone>().skyPresetGameObject = localSky;
-		GameObject hero = Hero(new Vector3(300f, 0f, 0f));
 		Frames(5);
 		Assert.Equal(0f, day.localSkyBlend);
 		Near(new Color(0.7f, 0.8f, 0.9f, 1f), RenderSettings.fogColor);
@@ -122,5 +137,28 @@ public class J17DayNightTests : GameTest
 		day.outside = true;
 		Frames(1);
 		Assert.True(day.transform.Find("sun").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void CloudsCircleTheCameraAtTheirGeneratorsHeight()
+	{
+		DayManager day = StartDay();
+		GameObject generator = new GameObject("clouds");
+		generator.transform.position = new Vector3(0f, 300f, 0f);
+		GameObject cloud = new GameObject("cloud");
+		cloud.AddComponent<CloudControl>();
+		new GameObject("mesh").AddComponent<MeshRenderer>().transform.parent = cloud.transform;
+		cloud.transform.parent = generator.transform;
+		CloudGenerator clouds = generator.AddComponent<CloudGenerator>();
+		clouds.cloud = cloud;
+		clouds.nbClouds = 3;
+		Frames(2);
+		Assert.Equal(4, generator.transform.childCount);
+		Vector3 camera = Camera.main.transform.position;
+		foreach (Transform c in generator.transform) {
+			Assert.Equal(300f, c.position.y, 2);
+			Assert.Equal(2000f, new Vector2(c.position.x - camera.x, c.position.z - camera.z).magnitude, 1);
+			Assert.StartsWith("clouds", c.GetComponentInChildren<MeshRenderer>().sharedMaterial.name);
+		}
 	}
 }

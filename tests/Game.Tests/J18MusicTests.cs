@@ -6,7 +6,7 @@ public class J18MusicTests : GameTest
 	[Fact]
 	public void MusicZonePlaysItsThemeWhileTheHeroIsInside()
 	{
-		J17DayNightTests.EnterLevel("zephyrIsland");
+		GameObject hero = J17DayNightTests.EnterLevel("zephyrIsland");
 		AudioSource audio = MusicManager.Get().audio;
 		Frames(150);
 		Assert.Equal("oceanTheme", audio.clip.name);
@@ -18,7 +18,6 @@ public class J18MusicTests : GameTest
 		zone.transform.localScale = new Vector3(20f, 20f, 20f);
 		MusicZone music = zone.AddComponent<MusicZone>();
 		music.music = (AudioClip)Resources.Load("Musics/bossTheme");
-		GameObject hero = J17DayNightTests.Hero(new Vector3(100f, 0f, 0f));
 		Frames(5);
 		Assert.Equal("oceanTheme", audio.clip.name);
 
@@ -31,9 +30,57 @@ public class J18MusicTests : GameTest
 		Frames(120);
 		Assert.Equal(0.4f, audio.volume, 2);
 
-		hero.transform.position = new Vector3(100f, 0f, 0f);
+		hero.transform.position = new Vector3(300f, 0f, 0f);
 		Frames(120);
 		Assert.Equal("oceanTheme", audio.clip.name);
 		Assert.True(audio.isPlaying);
+	}
+
+	[Fact]
+	public void TheHighestPriorityMusicPlaysAndTheMenuPausesIt()
+	{
+		J17DayNightTests.EnterLevel("zephyrIsland");
+		MusicManager manager = MusicManager.Get();
+		AudioSource audio = manager.audio;
+		manager.AddMusic("bossTheme", 2);
+		manager.AddMusic(Resources.Load("Musics/aqualumsContestKidnapping") as AudioClip, 10);
+		manager.AddMusic("bossTheme", 20);
+		manager.AddMusic("noSuchTheme", 30);
+		Frames(150);
+		Assert.Equal("aqualumsContestKidnapping", audio.clip.name);
+
+		Press("Start");
+		Assert.Equal(GameManager.GameState.Menu, GameManager.GetGameState());
+		Assert.False(audio.isPlaying);
+		Press("Start");
+		Assert.True(audio.isPlaying);
+
+		manager.RemoveMusic("aqualumsContestKidnapping");
+		Frames(60);
+		Assert.Equal("bossTheme", audio.clip.name);
+		manager.RemoveMusic("bossTheme");
+		manager.RemoveMusic("oceanTheme");
+		Frames(60);
+		Assert.Null(audio.clip);
+		Assert.Equal(0f, audio.volume);
+	}
+
+	[Fact]
+	public void SoundVariationVariesVolumeAndPitchAroundTheirFirstValues()
+	{
+		GameObject sound = new GameObject("squeak");
+		sound.AddComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sounds/punchSound");
+		sound.audio.volume = 0.5f;
+		sound.audio.playOnAwake = false;
+		SoundVariation variation = sound.AddComponent<SoundVariation>();
+		variation.playOnStart = true;
+		Frames(1);
+		Assert.True(sound.audio.isPlaying);
+		for (int i = 0; i < 20; i++) {
+			variation.ReInitVolumeAndPitch();
+			Assert.InRange(sound.audio.volume, 0.4f, 0.5f);
+			Assert.InRange(sound.audio.pitch, 0.9f, 1.1f);
+		}
+		Assert.NotEqual(1f, sound.audio.pitch);
 	}
 }

@@ -1,0 +1,83 @@
+using UnityEngine;
+using Xunit;
+
+public class J19MapTests : GameTest
+{
+	static GameObject MapPoint(string level, Vector3 position)
+	{
+		GameObject point = new GameObject("guildPoint");
+		point.tag = "MapPoint";
+		point.AddComponent<BoxCollider>().isTrigger = true;
+		point.AddComponent<MapPoint>().nameKey = "thiefGuild";
+		point.transform.parent = GameObject.Find(level).transform;
+		point.transform.position = position;
+		return point;
+	}
+
+	[Fact]
+	public void TheLinkMenuShowsTheMapOnceItIsFound()
+	{
+		GameObject hero = J17DayNightTests.EnterLevel("zephyrIsland");
+		SaveData.story["linkFound"] = string.Empty;
+		MapPoint(Application.loadedLevelName, new Vector3(320f, 0f, 0f));
+		Frames(110);
+		Press("Inventory");
+		Assert.True(EngineHost.Click("Maps"));
+		Frames(1);
+		Assert.Contains("Zephyr Island", EngineHost.GuiTexts);
+		Assert.Contains("You do not have the map of this place", EngineHost.GuiTexts);
+		Assert.DoesNotContain("Thieves' Guild", EngineHost.GuiTexts);
+
+		SaveData.story["zephyrIslandMap"] = "found";
+		Frames(1);
+		Assert.DoesNotContain("You do not have the map of this place", EngineHost.GuiTexts);
+		Assert.Contains("Thieves' Guild", EngineHost.GuiTexts);
+		Camera map = HUDManager.Get().GetComponent<MapCamera>().GetCamera();
+		Assert.Equal(new Vector3(300f, 1000f, 0f), map.transform.position);
+
+		Press("Inventory");
+		StoryManager.Get().LoadLevel("eagleIsland");
+		while (GameManager.GetGameState() != GameManager.GameState.Running) Frames(1);
+		Assert.True(map);
+		Assert.Same(map, HUDManager.Get().GetComponent<MapCamera>().GetCamera());
+	}
+
+	[Fact]
+	public void MapPointsMissionLaunchersAndTrailsAnswerTheHero()
+	{
+		GameObject hero = J17DayNightTests.EnterLevel("zephyrIsland");
+		GameObject point = MapPoint("zephyrIsland", new Vector3(320f, 0f, 0f));
+		GameObject launcher = new GameObject("launcher");
+		launcher.AddComponent<BoxCollider>().isTrigger = true;
+		launcher.AddComponent<MissionLauncher>().missionKey = "catsEyes";
+		launcher.transform.position = new Vector3(340f, 0f, 0f);
+		GameObject trail = new GameObject("trail");
+		trail.AddComponent<TrailRenderer>().sharedMaterial = (Material)Resources.Load("Materials/musicTrail");
+		trail.AddComponent<TrailFader>();
+		Frames(110);
+		ParticleSystem particles = GameObject.Find("zephyrIslandDynamic").GetComponentInChildren<ParticleSystem>();
+		Assert.Equal(0f, particles.emissionRate);
+		Assert.Equal(1f, trail.renderer.material.GetColor("_TintColor").a);
+
+		hero.transform.position = point.transform.position;
+		Frames(2);
+		Assert.Contains("Thieves' Guild", EngineHost.GuiTexts);
+		SaveData.story["zephyrIslandMap"] = "found";
+		Frames(1);
+		Assert.Equal(10f, particles.emissionRate);
+
+		Assert.False(SaveData.hero.IsMissionEnabled("catsEyes"));
+		hero.transform.position = launcher.transform.position;
+		Frames(2);
+		Assert.True(SaveData.hero.IsMissionEnabled("catsEyes"));
+		Assert.False(launcher);
+
+		hero.transform.position = new Vector3(1000f, 0f, 0f);
+		Frames(1);
+		Assert.Equal(0.375f, trail.renderer.material.GetColor("_TintColor").a, 3);
+		hero.transform.position = new Vector3(300f, 0f, 0f);
+		Frames(60);
+		float alpha = trail.renderer.material.GetColor("_TintColor").a;
+		Assert.True(alpha > 0.375f && alpha < 0.5f);
+	}
+}
