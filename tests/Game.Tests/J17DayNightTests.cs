@@ -24,7 +24,7 @@ public class J17DayNightTests : GameTest
 	static Light MoonLight(DayManager day) { return day.transform.Find("moon").GetComponent<Light>(); }
 
 	// Enters a level through the story manager; the level holds a ground and a spawn point, where the hero is put.
-	internal static GameObject EnterLevel(string level)
+	internal static GameObject EnterLevel(string level, System.Action<GameObject> fill = null)
 	{
 		EngineHost.SceneLoading = scene => {
 			Program.FillScene(scene);
@@ -37,6 +37,7 @@ public class J17DayNightTests : GameTest
 			spawn.tag = "PlayerSpawn";
 			spawn.transform.parent = ground.transform;
 			spawn.transform.position = new Vector3(300f, 0f, 0f);
+			if (fill != null) fill(ground);
 		};
 		Application.LoadLevel("titleMenu");
 		Frames(1);
@@ -73,6 +74,10 @@ public class J17DayNightTests : GameTest
 		Assert.Equal(0f, fireflies.particleSystem.emissionRate);
 		Near(new Color(0.4f, 0.4f, 0.4f, 1f), RenderSettings.ambientLight);
 		Near(new Color(0.7f, 0.8f, 0.9f, 1f), RenderSettings.fogColor);
+		Assert.Equal(0f, day.skyboxMaterial.GetFloat("_Blend"));
+		Near(Color.white, day.globalLightMaterial[0].color);
+		Assert.Equal(700f, day.transform.Find("sun").position.y, 0);
+		Assert.Equal(-700f, day.transform.Find("moon").position.y, 0);
 
 		RunUntil(day, 0.75f);
 		Assert.Equal(1f, day.GetDuskFactor(), 2);
@@ -85,6 +90,7 @@ public class J17DayNightTests : GameTest
 		Assert.Equal(1f, light.light.intensity);
 		Assert.Equal(3f, fireflies.particleSystem.emissionRate);
 		Near(new Color(0.1f, 0.1f, 0.2f, 1f), RenderSettings.ambientLight);
+		Assert.Equal(1f, day.cloudMaterial.GetFloat("_Blend"));
 	}
 
 	[Fact]
@@ -126,16 +132,18 @@ public class J17DayNightTests : GameTest
 	[Fact]
 	public void IndoorsTheDayHoldsItsNightValues()
 	{
-		DayManager day = StartDay();
+		EnterLevel("home", level => new GameObject("noBackgroundLoad").transform.parent = level.transform);
+		DayManager day = DayManager.Get();
+		Assert.False(day.outside);
 		day.normalizedTime = 0.5f;
-		day.outside = false;
 		Frames(60);
 		Assert.Equal(0.1f, day.normalizedTime);
 		Assert.Equal(1f, day.GetNightFactor());
 		Assert.False(day.transform.Find("sun").gameObject.activeSelf);
 		Near(Color.black, RenderSettings.fogColor);
-		day.outside = true;
-		Frames(1);
+		StoryManager.Get().LoadLevel("zephyrIsland");
+		while (GameManager.GetGameState() != GameManager.GameState.Running) Frames(1);
+		Assert.True(day.outside);
 		Assert.True(day.transform.Find("sun").gameObject.activeSelf);
 	}
 

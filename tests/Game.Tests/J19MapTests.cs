@@ -17,9 +17,16 @@ public class J19MapTests : GameTest
 	[Fact]
 	public void TheLinkMenuShowsTheMapOnceItIsFound()
 	{
-		GameObject hero = J17DayNightTests.EnterLevel("zephyrIsland");
+		J17DayNightTests.EnterLevel("zephyrIsland", level => {
+			foreach (string floor in new string[] { "dungeon", "zephyrIsland" }) {
+				GameObject mapFloor = new GameObject(floor);
+				mapFloor.tag = "MapFloor";
+				mapFloor.transform.parent = level.transform;
+				mapFloor.transform.position = new Vector3(0f, floor == "dungeon" ? -5f : 5f, 0f);
+			}
+		});
 		SaveData.story["linkFound"] = string.Empty;
-		MapPoint(Application.loadedLevelName, new Vector3(320f, 0f, 0f));
+		MapPoint("zephyrIsland", new Vector3(320f, 0f, 0f));
 		Frames(110);
 		Press("Inventory");
 		Assert.True(EngineHost.Click("Maps"));
@@ -32,6 +39,10 @@ public class J19MapTests : GameTest
 		Frames(1);
 		Assert.DoesNotContain("You do not have the map of this place", EngineHost.GuiTexts);
 		Assert.Contains("Thieves' Guild", EngineHost.GuiTexts);
+		Assert.Contains("Floor Dungeon", EngineHost.GuiTexts);
+		Press("Weapon Menu");
+		Assert.Contains("Floor Zephyr Island", EngineHost.GuiTexts);
+		Assert.DoesNotContain("Thieves' Guild", EngineHost.GuiTexts);
 		Camera map = HUDManager.Get().GetComponent<MapCamera>().GetCamera();
 		Assert.Equal(new Vector3(300f, 1000f, 0f), map.transform.position);
 

@@ -108,11 +108,11 @@ public class DayManager : MonoBehaviour {
 		sunLight = sun.GetComponent<Light>();
 		lensFlare = sun.GetComponent<LensFlare>();
 		sunBackLight = sun.transform.Find("backLight").GetComponent<Light>();
-		sunMaterial = sun.GetComponentInChildren<MeshRenderer>().material;
+		sunMaterial = sun.GetComponentsInChildren<MeshRenderer>(true)[0].material;
 		moon = transform.Find("moon");
 		moonLight = moon.GetComponent<Light>();
 		moonBackLight = moon.transform.Find("backLight").GetComponent<Light>();
-		moonMaterial = moon.GetComponentInChildren<MeshRenderer>().material;
+		moonMaterial = moon.GetComponentsInChildren<MeshRenderer>(true)[0].material;
 		mainCamera = GameObject.FindGameObjectWithTag("MainCamera");
 
 		// Load sky presets
