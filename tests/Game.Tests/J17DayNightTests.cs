@@ -96,18 +96,19 @@ public class J17DayNightTests : GameTest
 	[Fact]
 	public void SkyZoneBlendsItsPresetAsTheHeroNearsItsCentre()
 	{
-		GameObject hero = EnterLevel("zephyrIsland");
+		GameObject hero = EnterLevel("zephyrIsland", level => {
+			SkyPreset preset = new GameObject("localSky").AddComponent<SkyPreset>();
+			preset.fogDay = Color.red;
+			preset.sunMaxIntensity = 3f;
+			GameObject zone = new GameObject("skyZone");
+			zone.AddComponent<SphereCollider>().isTrigger = true;
+			zone.GetComponent<SphereCollider>().radius = 1f;
+			zone.transform.localScale = new Vector3(100f, 100f, 100f);
+			zone.AddComponent<SkyZone>().skyPresetGameObject = preset.gameObject;
+			preset.transform.parent = zone.transform.parent = level.transform;
+		});
 		DayManager day = DayManager.Get();
 		day.normalizedTime = 0.5f;
-		GameObject localSky = new GameObject("localSky");
-		SkyPreset preset = localSky.AddComponent<SkyPreset>();
-		preset.fogDay = Color.red;
-		preset.sunMaxIntensity = 3f;
-		GameObject zone = new GameObject("skyZone");
-		zone.AddComponent<SphereCollider>().isTrigger = true;
-		zone.GetComponent<SphereCollider>().radius = 1f;
-		zone.transform.localScale = new Vector3(100f, 100f, 100f);
-		zone.AddComponent<SkyZone>().skyPresetGameObject = localSky;
 		Frames(5);
 		Assert.Equal(0f, day.localSkyBlend);
 		Near(new Color(0.7f, 0.8f, 0.9f, 1f), RenderSettings.fogColor);

@@ -22,6 +22,7 @@ public class SkyZone : MonoBehaviour
   {
     if (c.name == "heroCollider")
     {
+      if (!player) Start();
       DayManager.Get().SetLocalSkyPresetParams(skyPresetGameObject.GetComponent<SkyPreset>());
       float distanceToCenter = (player.transform.position - transform.position).magnitude;
       float blend = 1 - Mathf.Clamp((distanceToCenter - transform.localScale.x * 0.75f) / (0.25f * transform.localScale.x), 0, 1);
