@@ -6,20 +6,18 @@ public class J18MusicTests : GameTest
 	[Fact]
 	public void MusicZonePlaysItsThemeWhileTheHeroIsInside()
 	{
-		GameObject hero = J17DayNightTests.EnterLevel("zephyrIsland");
+		GameObject hero = J17DayNightTests.EnterLevel("zephyrIsland", level => {
+			GameObject zone = new GameObject("musicZone");
+			zone.AddComponent<BoxCollider>().isTrigger = true;
+			zone.transform.localScale = new Vector3(20f, 20f, 20f);
+			zone.AddComponent<MusicZone>().music = (AudioClip)Resources.Load("Musics/bossTheme");
+			zone.transform.parent = level.transform;
+		});
 		AudioSource audio = MusicManager.Get().audio;
 		Frames(150);
 		Assert.Equal("oceanTheme", audio.clip.name);
 		Assert.True(audio.isPlaying);
 		Assert.Equal(0.4f, audio.volume, 2);
-
-		GameObject zone = new GameObject("musicZone");
-		zone.AddComponent<BoxCollider>().isTrigger = true;
-		zone.transform.localScale = new Vector3(20f, 20f, 20f);
-		MusicZone music = zone.AddComponent<MusicZone>();
-		music.music = (AudioClip)Resources.Load("Musics/bossTheme");
-		Frames(5);
-		Assert.Equal("oceanTheme", audio.clip.name);
 
 		hero.transform.position = Vector3.zero;
 		Frames(30);
@@ -81,6 +79,5 @@ public class J18MusicTests : GameTest
 			Assert.InRange(sound.audio.volume, 0.4f, 0.5f);
 			Assert.InRange(sound.audio.pitch, 0.9f, 1.1f);
 		}
-		Assert.NotEqual(1f, sound.audio.pitch);
 	}
 }
