@@ -195,6 +195,10 @@ public class HUDManager : MonoBehaviour
 			currentMoneyDisplay-=0.5f;
 		}
 		
+		click = Input.GetButtonDown("Fire1");
+		backClick = Input.GetButtonDown("Fire2");
+		weaponMenu = Input.GetButtonDown("Weapon Menu");
+		
 		if(GameManager.GetGameState() != GameManager.GameState.Play)
 			return;
 			
@@ -202,10 +206,6 @@ public class HUDManager : MonoBehaviour
 		   GameManager.GetInGameState() != GameManager.InGameState.WeaponMenu)
 			return;
 			
-		click = Input.GetButtonDown("Fire1");
-		backClick = Input.GetButtonDown("Fire2");
-		weaponMenu = Input.GetButtonDown("Weapon Menu");
-		
 		if(backClick && SaveData.menu.linkCurrentMenu == MenuSaveData.Menu.Main)
 		{
 			GameManager.SetPlayInGameState();
@@ -812,17 +812,22 @@ public class HUDManager : MonoBehaviour
 				padIdMax = missions.Length;
 				int i=0,j=0;
 				GUI.skin.button.alignment = TextAnchor.MiddleLeft;
-				SaveData.menu.linkCurrentMission = padId;
+				if(lastMenu != SaveData.menu.linkCurrentMenu)
+				{
+					padId = 0;
+					for(int k=0; k<SaveData.menu.linkCurrentMission; k++) if(missions[k].enabled) padId++;
+				}
 				foreach(Mission m in missions)
 				{
 					if(m.enabled)
 					{
 						Rect rMission = new Rect(0.01f*w, 0.01f*w + StripesManager.stripeLengthFactor*h+j*(h*0.05f+0.01f*w), w*0.35f, h*0.05f);
-						if(i==padId)
+						if(j==padId)
 						{
 							missions[i].read = true;
+							SaveData.menu.linkCurrentMission = i;
 						}
-						Utils.PadButton(rMission, globalLocalization.GetLine(missions[i].name), i, padId, click);
+						Utils.PadButton(rMission, globalLocalization.GetLine(missions[i].name), j, padId, click);
 						if(missions[i].done)
 						{
 							GUI.DrawTexture(new Rect(0.35f*w-0.07f*h, 0.03f*w+0.05f*h+j*(h*0.05f+0.01f*w), 0.05f*h, 0.05f*h), validIcon);

@@ -1,4 +1,4 @@
-// Stand-in host controls for Unity's IMGUI (see README): the texts of the last GUI frame and clicks on them.
+// Stand-in host controls for Unity's IMGUI (see README): the texts and drawn textures of the last GUI frame and clicks on them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -46,6 +46,15 @@ namespace UnityEngine
 		static bool Near(Rect a, Rect b)
 		{
 			return a.x < b.x + b.width && b.x < a.x + a.width && a.y < b.y + b.height && b.y < a.y + a.height;
+		}
+
+		public static List<KeyValuePair<Rect, Color>> GuiTextures(string name)
+		{
+			List<KeyValuePair<Rect, Color>> drawn = new List<KeyValuePair<Rect, Color>>();
+			foreach (GUI.Control c in GUI.LastFrame)
+				if (c.texture == name)
+					drawn.Add(new KeyValuePair<Rect, Color>(c.rect, c.color));
+			return drawn;
 		}
 
 		public static string Screen()

@@ -1,4 +1,4 @@
-// Stand-in for Unity's IMGUI (see README): nothing is drawn; each frame records label/button texts with rects. Skin file (.guiskin): one style a line, `label|button|toggle|box|style <name> [fontSize=N] [alignment=MiddleCenter] [textColor=(r,g,b,a)]`, `#` starts a comment, custom styles in file order.
+// Stand-in for Unity's IMGUI (see README): nothing is drawn; each frame records label/button texts and drawn textures with rects. Skin file (.guiskin): one style a line, `label|button|toggle|box|style <name> [fontSize=N] [alignment=MiddleCenter] [textColor=(r,g,b,a)]`, `#` starts a comment, custom styles in file order.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -116,6 +116,8 @@ namespace UnityEngine
 			public string text;
 			public Rect rect;
 			public bool clickable;
+			public string texture;
+			public Color color;
 		}
 
 		static GUISkin current;
@@ -171,11 +173,11 @@ namespace UnityEngine
 			return new Vector2(matrix.m00 * x + matrix.m01 * y + matrix.m03, matrix.m10 * x + matrix.m11 * y + matrix.m13);
 		}
 
-		static bool Record(Rect position, string text, bool clickable)
+		static bool Record(Rect position, string text, bool clickable, Texture image = null)
 		{
 			Vector2 a = Apply(position.x, position.y), b = Apply(position.x + position.width, position.y + position.height);
 			Rect r = new Rect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
-			frame.Add(new Control { text = text ?? "", rect = r, clickable = clickable });
+			frame.Add(new Control { text = text ?? "", rect = r, clickable = clickable, texture = image ? image.name : null, color = color });
 			if (!clickable || click == null)
 				return false;
 			Vector2 p = click.Value;
@@ -196,8 +198,8 @@ namespace UnityEngine
 
 		public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return Record(position, text, true) ? !value : value; }
 
-		public static void DrawTexture(Rect position, Texture image) { }
+		public static void DrawTexture(Rect position, Texture image) { Record(position, "", false, image); }
 
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
+		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { Record(position, "", false, image); }
 	}
 }
