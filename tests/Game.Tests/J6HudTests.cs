@@ -17,7 +17,7 @@ public abstract class HudLevelTest : GameTest
 		ground.AddComponent<BoxCollider>().size = new Vector3(400, 1, 400);
 		ground.transform.position = new Vector3(0, -0.5f, 0);
 		hero = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Characters/Hero/heroRoot"), Vector3.zero, Quaternion.identity);
-		Frames(10);
+		Frames(60);
 	}
 
 	protected static void Axis(string name, float value) { EngineHost.SetAxis(name, value); Frames(1); EngineHost.SetAxis(name, 0f); Frames(1); }
@@ -87,5 +87,39 @@ public class J6HudTests : HudLevelTest
 		Press("Fire1");
 		Assert.Equal(ItemName.Bomb, SaveData.controls.secondary);
 		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+	}
+
+	void Select(float horizontal, float vertical)
+	{
+		EngineHost.SetMousePosition(new Vector3(640, 360, 0));
+		EngineHost.SetAxis("Horizontal", horizontal);
+		EngineHost.SetAxis("Vertical", vertical);
+		Frames(1);
+		EngineHost.SetAxis("Horizontal", 0f);
+		EngineHost.SetAxis("Vertical", 0f);
+	}
+
+	[Fact]
+	public void WheelAppleHealsWithoutBeingEquippedAndAPickLeavesTheLinkMenuOnItsMainPage()
+	{
+		StartLevel();
+		hero.GetComponent<MainCharacterControl>().Damage(2f, Vector3.forward, -1, "guard");
+		Frames(60);
+		SaveData.hero.EnableItem(ItemName.Apple);
+		SaveData.hero.items[(int)ItemName.Apple].ammo = 2;
+		SaveData.hero.EnableItem(ItemName.Bomb);
+		SaveData.story["linkFound"] = "";
+		Press("Weapon Menu");
+		Select(-1f, 1f);
+		Press("Fire1");
+		Assert.Equal(4f, SaveData.hero.life);
+		Assert.Equal(1, SaveData.hero.items[(int)ItemName.Apple].ammo);
+		Assert.Equal(GameManager.InGameState.WeaponMenu, GameManager.GetInGameState());
+		Select(1f, -1f);
+		Press("Fire1");
+		Assert.Equal(ItemName.Bomb, SaveData.controls.secondary);
+		Press("Inventory");
+		Assert.Equal(GameManager.InGameState.LinkMenu, GameManager.GetInGameState());
+		Assert.Equal(MenuSaveData.Menu.Main, SaveData.menu.linkCurrentMenu);
 	}
 }
