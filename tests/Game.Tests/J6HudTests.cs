@@ -12,6 +12,8 @@ public abstract class HudLevelTest : GameTest
 		Application.LoadLevel("titleMenu");
 		Frames(10);
 		Assert.True(EngineHost.Click("Play"));
+		Frames(2);
+		SaveData.story["scene000Seen"] = "Seen"; // a new game whose intro has been seen
 		for (int i = 0; i < 600 && GameManager.GetGameState() != GameManager.GameState.Running; i++) Frames(1);
 		GameObject ground = new GameObject("ground");
 		ground.AddComponent<BoxCollider>().size = new Vector3(400, 1, 400);
