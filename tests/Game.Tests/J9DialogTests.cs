@@ -4,21 +4,18 @@ using Xunit;
 
 public class J9DialogTests : GameTest
 {
-	// From the main menu into a level whose scene holds an NPC under the level's root, as a new game starts.
+	// A level scene as the editor holds it: the master manager (which loads the level it wakes in) and an NPC under the level's root.
 	static NPC LevelWithNpc(string npcName)
 	{
 		EngineHost.SceneLoading = scene => {
-			Program.FillScene(scene);
-			if (scene == "zephyrIsland") {
-				NPC npc = new GameObject(npcName).AddComponent<NPC>();
-				npc.npcName = npcName;
-				npc.transform.parent = new GameObject("zephyrIsland").transform;
-			}
+			Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
+			NPC npc = new GameObject(npcName).AddComponent<NPC>();
+			npc.npcName = npcName;
+			npc.transform.parent = new GameObject(scene).transform;
 		};
-		Application.LoadLevel("titleMenu");
-		Frames(2);
+		Application.LoadLevel("zephyrIsland");
+		Frames(1);
 		SaveData.Clear();
-		StoryManager.Get().LoadLevel("zephyrIsland");
 		Frames(70);
 		return Object.FindObjectOfType<NPC>();
 	}
