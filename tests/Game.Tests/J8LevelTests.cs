@@ -99,4 +99,47 @@ public class J8LevelTests : GameTest
 		Assert.True(SaveData.story.ContainsKey("tutorial1"));
 		Assert.Contains("Now run to me.", EngineHost.GuiTexts);
 	}
+
+	static Func<GameObject> Trigger(string name, string tag, Vector3 position, Type component)
+	{
+		return () => {
+			GameObject go = Tagged(name, tag, position)();
+			go.layer = Utils.ignoreRaycastLayerNumber;
+			go.AddComponent<BoxCollider>().isTrigger = true;
+			go.AddComponent(component);
+			return go;
+		};
+	}
+
+	[Fact]
+	public void LevelLoaderActionAndLoadingZoneLoadLevelsAtTheNamedSpawn()
+	{
+		Func<GameObject> loader = Trigger("loader", "LevelLoader", new Vector3(5f, 1f, 0f), typeof(LevelLoader));
+		Scene("zephyrIsland2", Tagged("PlayerSpawn", "PlayerSpawn", Vector3.zero), () => {
+			GameObject go = loader();
+			go.GetComponent<LevelLoader>().levelName = "thiefGuild";
+			go.GetComponent<LevelLoader>().id = "guildYard";
+			return go;
+		});
+		Scene("thiefGuildDefault", Tagged("PlayerSpawn", "PlayerSpawn", Vector3.zero), Tagged("PlayerSpawn_earthShipPost", "PlayerSpawn", new Vector3(20f, 0f, 0f)),
+			Tagged("PlayerSpawn_guildYard", "PlayerSpawn", new Vector3(-20f, 0f, 0f)));
+		Scene("loadingZones", () => {
+			GameObject go = Tagged("zephyrZone", "LoadingZone", new Vector3(30f, 0f, 0f))();
+			LoadingZone zone = go.AddComponent<LoadingZone>();
+			zone.levelName = "zephyrIsland";
+			zone.radius = 5f;
+			return go;
+		});
+		StartInEditorLevel("zephyrIsland");
+		Frames(130);
+		Hero.transform.position = new Vector3(5f, 0f, 0f);
+		Frames(2);
+		Press("Fire1");
+		Frames(70);
+		Assert.Equal("thiefGuild", Application.loadedLevelName);
+		Assert.Equal(-20f, Hero.transform.position.x, 1);
+		Hero.transform.position = new Vector3(28f, 0f, 0f);
+		Frames(70);
+		Assert.Equal("zephyrIsland", Application.loadedLevelName);
+	}
 }
