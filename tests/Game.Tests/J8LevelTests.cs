@@ -100,13 +100,13 @@ public class J8LevelTests : GameTest
 		Assert.Contains("Now run to me.", EngineHost.GuiTexts);
 	}
 
-	static Func<GameObject> Trigger(string name, string tag, Vector3 position, Type component)
+	static Func<GameObject> Trigger<T>(string tag, Vector3 position, Action<T> set) where T : Component
 	{
 		return () => {
-			GameObject go = Tagged(name, tag, position)();
+			GameObject go = Tagged(typeof(T).Name, tag, position)();
 			go.layer = Utils.ignoreRaycastLayerNumber;
 			go.AddComponent<BoxCollider>().isTrigger = true;
-			go.AddComponent(component);
+			set(go.AddComponent<T>());
 			return go;
 		};
 	}
@@ -114,22 +114,16 @@ public class J8LevelTests : GameTest
 	[Fact]
 	public void LevelLoaderActionAndLoadingZoneLoadLevelsAtTheNamedSpawn()
 	{
-		Func<GameObject> loader = Trigger("loader", "LevelLoader", new Vector3(5f, 1f, 0f), typeof(LevelLoader));
-		Scene("zephyrIsland2", Tagged("PlayerSpawn", "PlayerSpawn", Vector3.zero), () => {
-			GameObject go = loader();
-			go.GetComponent<LevelLoader>().levelName = "thiefGuild";
-			go.GetComponent<LevelLoader>().id = "guildYard";
-			return go;
-		});
+		Scene("zephyrIsland2", Tagged("PlayerSpawn", "PlayerSpawn", Vector3.zero), Trigger<LevelLoader>("LevelLoader", new Vector3(5f, 1f, 0f), l => {
+			l.levelName = "thiefGuild";
+			l.id = "guildYard";
+		}));
 		Scene("thiefGuildDefault", Tagged("PlayerSpawn", "PlayerSpawn", Vector3.zero), Tagged("PlayerSpawn_earthShipPost", "PlayerSpawn", new Vector3(20f, 0f, 0f)),
 			Tagged("PlayerSpawn_guildYard", "PlayerSpawn", new Vector3(-20f, 0f, 0f)));
-		Scene("loadingZones", () => {
-			GameObject go = Tagged("zephyrZone", "LoadingZone", new Vector3(30f, 0f, 0f))();
-			LoadingZone zone = go.AddComponent<LoadingZone>();
-			zone.levelName = "zephyrIsland";
-			zone.radius = 5f;
-			return go;
-		});
+		Scene("loadingZones", Trigger<LoadingZone>("LoadingZone", new Vector3(30f, 0f, 0f), z => {
+			z.levelName = "zephyrIsland";
+			z.radius = 5f;
+		}));
 		StartInEditorLevel("zephyrIsland");
 		Frames(130);
 		Hero.transform.position = new Vector3(5f, 0f, 0f);
@@ -141,5 +135,29 @@ public class J8LevelTests : GameTest
 		Hero.transform.position = new Vector3(28f, 0f, 0f);
 		Frames(70);
 		Assert.Equal("zephyrIsland", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ZonesShowHelpSetStoryFlagsAndLaunchMissions()
+	{
+		Scene("pirateWarehouse", Tagged("PlayerSpawn", "PlayerSpawn", Vector3.zero),
+			Trigger<TutoZone>("Untagged", new Vector3(5f, 1f, 0f), z => z.tutoKey = "tuto1"),
+			Trigger<StoryModifier>("Untagged", new Vector3(10f, 1f, 0f), m => m.key = "pontoonSeen"),
+			Trigger<MissionLauncher>("Untagged", new Vector3(15f, 1f, 0f), m => m.missionKey = "thePirateWarehouse"));
+		StartInEditorLevel("pirateWarehouse");
+		Frames(1);
+		SaveData.Clear();
+		Frames(130);
+		Hero.transform.position = new Vector3(5f, 0f, 0f);
+		Frames(3);
+		Assert.Contains("Look", EngineHost.GuiTexts);
+		Hero.transform.position = new Vector3(10f, 0f, 0f);
+		Frames(3);
+		Assert.DoesNotContain("Look", EngineHost.GuiTexts);
+		Assert.True(SaveData.story.ContainsKey("pontoonSeen"));
+		Hero.transform.position = new Vector3(15f, 0f, 0f);
+		Frames(3);
+		Assert.True(SaveData.hero.IsMissionEnabled("thePirateWarehouse"));
+		Assert.Null(GameObject.Find("MissionLauncher"));
 	}
 }

@@ -4,19 +4,40 @@ using Xunit;
 
 public class J9DialogTests : GameTest
 {
-	// A level scene as the editor holds it: the master manager (which loads the level it wakes in) and an NPC under the level's root.
+	// Level scenes as the editor holds them: the master manager (which loads the level it wakes in), and under
+	// the level's root the ground, a default player spawn, the ferry post's spawn, and an NPC whose trigger covers the default spawn.
 	static NPC LevelWithNpc(string npcName)
 	{
 		EngineHost.SceneLoading = scene => {
 			Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
+			GameObject root = new GameObject(scene);
+			root.tag = "Level";
+			GameObject ground = new GameObject("ground");
+			ground.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+			ground.transform.position = new Vector3(0f, -0.5f, 0f);
+			ground.transform.parent = root.transform;
 			NPC npc = new GameObject(npcName).AddComponent<NPC>();
 			npc.npcName = npcName;
-			npc.transform.parent = new GameObject(scene).transform;
+			npc.transform.position = new Vector3(0f, 0f, 1f);
+			GameObject trigger = new GameObject("trigger");
+			trigger.tag = "NPC";
+			trigger.layer = Utils.ignoreRaycastLayerNumber;
+			trigger.AddComponent<BoxCollider>().isTrigger = true;
+			trigger.GetComponent<BoxCollider>().size = new Vector3(2f, 2f, 2f);
+			trigger.transform.parent = npc.transform;
+			trigger.transform.localPosition = Vector3.zero;
+			npc.transform.parent = root.transform;
+			foreach (string spawn in new[] { "PlayerSpawn", "PlayerSpawn_earthShipPost" }) {
+				GameObject go = new GameObject(spawn);
+				go.tag = "PlayerSpawn";
+				go.transform.position = new Vector3(spawn.Length - 11, 0f, 0f);
+				go.transform.parent = root.transform;
+			}
 		};
 		Application.LoadLevel("zephyrIsland");
 		Frames(1);
 		SaveData.Clear();
-		Frames(70);
+		Frames(130);
 		return Object.FindObjectOfType<NPC>();
 	}
 
@@ -25,8 +46,7 @@ public class J9DialogTests : GameTest
 	{
 		NPC rodrig = LevelWithNpc("rodrig");
 		int money = SaveData.hero.money;
-		rodrig.Speak();
-		Frames(1);
+		Press("Fire1");
 		Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
 		Assert.Equal(new[] { "Rodrig", "Some advice? That's 10.", "Buy some advice (10)", "No thanks" }, EngineHost.GuiTexts.SkipWhile(t => t != "Rodrig").Take(4));
 		Press("Fire1");
@@ -82,5 +102,22 @@ public class J9DialogTests : GameTest
 		Assert.Equal("apple bomb ", ended);
 		Assert.False(player.IsPlaying());
 		Assert.False(SaveData.dialogs.ContainsKey("arrows"));
+	}
+
+	[Fact]
+	public void FerryAnswerPaysAndLoadsTheGuildAtItsPost()
+	{
+		NPC terry = LevelWithNpc("terry");
+		SaveData.story["scene000Seen"] = "Seen";
+		int money = SaveData.hero.money;
+		terry.Speak();
+		Frames(1);
+		Press("Fire1");
+		Assert.Equal(new[] { "Where do you want to go?", "Thieves' Guild", "Nowhere" }, EngineHost.GuiTexts.SkipWhile(t => t != "Terry").Skip(1).Take(3));
+		Press("Fire1");
+		Frames(70);
+		Assert.Equal(money - 2, SaveData.hero.money);
+		Assert.Equal("thiefGuild", Application.loadedLevelName);
+		Assert.Equal(14f, GameObject.FindGameObjectWithTag("Player").transform.position.x, 1);
 	}
 }
