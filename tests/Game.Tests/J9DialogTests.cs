@@ -120,4 +120,19 @@ public class J9DialogTests : GameTest
 		Assert.Equal("thiefGuild", Application.loadedLevelName);
 		Assert.Equal(14f, GameObject.FindGameObjectWithTag("Player").transform.position.x, 1);
 	}
+
+	[Fact]
+	public void SpeakerShowsEachSentenceForItsTimeThenHides()
+	{
+		Speaker speaker = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Utils/invisibleSpeaker"))).GetComponent<Speaker>();
+		speaker.AddSentence("Hoy", Color.red, 0.5f);
+		speaker.AddSentence("Ho");
+		Frames(2);
+		TextMesh text = speaker.GetComponentInChildren<TextMesh>();
+		Assert.Equal("<color=\"#ff0000ff\">Hoy</color>", text.text);
+		Frames(30);
+		Assert.Equal("<color=\"#ffffffff\">Ho</color>", text.text);
+		Frames(90);
+		Assert.True(speaker.transform.Find("globalText").localScale.magnitude < 0.01f);
+	}
 }
