@@ -53,7 +53,9 @@ public class J8LevelTests : GameTest
 		Application.LoadLevel("titleMenu");
 		Frames(10);
 		Assert.True(EngineHost.Click("Play"));
-		Frames(31);
+		Frames(1);
+		SaveData.story["scene000Seen"] = "Seen"; // the intro cutscene (J10) would take the hero to the boat
+		Frames(30);
 		Assert.InRange(FadeScreenManager.Get().GetFactor(), 0.45f, 0.55f);
 		Assert.Equal(GameManager.GameState.Loading, GameManager.GetGameState());
 		Frames(40);
@@ -61,7 +63,7 @@ public class J8LevelTests : GameTest
 		Assert.Equal(GameManager.GameState.Running, GameManager.GetGameState());
 		Assert.True(Vector3.Distance(new Vector3(3f, 0f, 4f), Hero.transform.position) < 0.1f);
 		Assert.True(Camera.main && GameObject.FindGameObjectWithTag("Sea"));
-		Assert.True(SaveData.story.ContainsKey("scene000Seen"));
+		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
 		Frames(60);
 		Assert.Equal(1f, FadeScreenManager.Get().GetFactor());
 	}

@@ -37,6 +37,7 @@ public class J9DialogTests : GameTest
 		Application.LoadLevel("zephyrIsland");
 		Frames(1);
 		SaveData.Clear();
+		SaveData.story["scene005_heroSleepsSeen"] = "Seen";
 		Frames(130);
 		return Object.FindObjectOfType<NPC>();
 	}
