@@ -54,6 +54,7 @@ public class MovingPlatform : Mechanics {
 					positions[i] = m.transform.TransformPoint(vertices[i]);
 				}
 				n = imin;
+				nEnd = positions.Length - 1;
 				
 				int prev = imin -1;
 				if(prev<0) prev += positions.Length;
