@@ -123,4 +123,152 @@ public class J15MechanicsTests : GameTest
 		Assert.True(Hero().transform.position.z > 4f);
 		Assert.Equal(life - 1, SaveData.hero.life);
 	}
+
+	static GameObject PlatformOnPath(GameObject level, MovingPlatform.PlatformType type, Vector3 start, bool meshPath)
+	{
+		GameObject path = new GameObject("path") { tag = "Path" };
+		path.transform.parent = level.transform;
+		path.transform.position = start;
+		Vector3[] points = { start, start + new Vector3(3, 0, 0), start + new Vector3(3, 0, 3) };
+		if (meshPath) path.AddComponent<MeshFilter>().mesh.vertices = points;
+		else for (int i = 1; i < 3; i++) Box("point", path, points[i], Vector3.zero, true);
+		GameObject platform = Box("platform", level, start, new Vector3(3, 0.5f, 3), false, "MovingPlatform");
+		platform.AddComponent<MovingPlatform>().type = type;
+		return platform;
+	}
+
+	[Fact]
+	public void HeroSwitchesAPlatformOnAndRidesIt()
+	{
+		Play(level => {
+			level.SetActive(false);
+			level.transform.Find("spawn").position = new Vector3(0, 3, 0);
+			GameObject platform = PlatformOnPath(level, MovingPlatform.PlatformType.Loop, new Vector3(0, 2, 0), false);
+			platform.GetComponent<MovingPlatform>().switches.Add(SwitchAt(level, new Vector3(0, 3.2f, 0)));
+			level.SetActive(true);
+		});
+		Frames(60);
+		Assert.Equal(Action.OpenSwitch, Hero().GetComponent<MainCharacterControl>().action);
+		Assert.Equal(0f, Object.FindObjectOfType<MovingPlatform>().transform.position.x);
+		Press("Fire1");
+		Frames(60);
+		Vector3 platform = Object.FindObjectOfType<MovingPlatform>().transform.position;
+		Assert.True(platform.x > 2f);
+		Assert.Equal(platform.x, Hero().transform.position.x, 0.3f);
+		Assert.True(Hero().transform.position.y > 2f, "the hero stands on the platform");
+	}
+
+	// Path (0,0,0) -> (3,0,0) -> (3,0,3) at 3 m/s; where each kind of platform is after 3 s.
+	[Theory]
+	[InlineData(MovingPlatform.PlatformType.Loop, false, 1, 1)]
+	[InlineData(MovingPlatform.PlatformType.Reverse, false, 3, 0.2f)]
+	[InlineData(MovingPlatform.PlatformType.Once, false, 3, 3)]
+	[InlineData(MovingPlatform.PlatformType.Once, true, 3, 3)]
+	[InlineData(MovingPlatform.PlatformType.Discrete, false, 3, 0)]
+	public void PlatformFollowsItsPathByItsKind(MovingPlatform.PlatformType type, bool meshPath, float x, float z)
+	{
+		MovingPlatform platform = PlatformOnPath(new GameObject("level"), type, Vector3.zero, meshPath).GetComponent<MovingPlatform>();
+		Frames(2);
+		if (type == MovingPlatform.PlatformType.Discrete) platform.Switch();
+		Frames(178);
+		Assert.Equal(x, platform.transform.position.x, 0.15f);
+		Assert.Equal(z, platform.transform.position.z, 0.15f);
+	}
+
+	// A lava wave grows towards the hero, a lava fall is a trigger, a lava trigger a body the hero runs into.
+	[Theory]
+	[InlineData("wave")]
+	[InlineData("fall")]
+	[InlineData("trigger")]
+	public void LavaHurtsTheHero(string kind)
+	{
+		Play(level => {
+			if (kind == "wave") {
+				Object.Instantiate(Resources.Load("Prefabs/Items/lavaWave"), new Vector3(0, 0, 6), Quaternion.identity);
+				return;
+			}
+			GameObject lava = Box("lava", level, new Vector3(0, 1, 3), new Vector3(4, 2, 1), kind == "fall");
+			if (kind == "fall") lava.AddComponent<LavaFall>();
+			else {
+				lava.AddComponent<LavaTrigger>();
+				lava.AddComponent<Rigidbody>().useGravity = false;
+			}
+		});
+		float life = SaveData.hero.life;
+		Walk("Vertical", 1, 60);
+		Assert.Equal(life - 1, SaveData.hero.life);
+		if (kind != "wave") return;
+		LavaWave wave = Object.FindObjectOfType<LavaWave>();
+		Frames(300);
+		Assert.True(wave.transform.position.y < -0.5f, "past its full size the wave sinks");
+		Frames(300);
+		Assert.Empty(Object.FindObjectsOfType<LavaWave>());
+	}
+
+	[Fact]
+	public void SafeZoneBringsTheHeroBackToHisLastGround()
+	{
+		Play(level => {
+			level.transform.Find("spawn").position = new Vector3(0, 10, 0);
+			Box("ledge", level, new Vector3(0, 5, -3), new Vector3(6, 10, 10), false);
+			Box("pit", level, new Vector3(0, 4, 7), new Vector3(6, 8, 8), true).AddComponent<SafeZone>();
+		});
+		Frames(60);
+		Walk("Vertical", 1, 60);
+		Frames(180);
+		Assert.True(Hero().transform.position.y > 9.9f && Hero().transform.position.z < 2f);
+		Assert.Equal(Hero().GetComponent<MainCharacterControl>().GetLastGroundPosition(), Hero().transform.position);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void FloatingObjectBobsAroundTheSeaLevelOrItsOwnHeight()
+	{
+		GameObject buoy = new GameObject("buoy");
+		buoy.transform.position = new Vector3(0, 5, 0);
+		buoy.AddComponent<FloatingObject>();
+		GameObject boat = new GameObject("boat");
+		boat.transform.position = new Vector3(0, 5, 0);
+		boat.AddComponent<FloatingObject>().zeroAltitude = false;
+		float low = 9, high = -9;
+		Frames(2);
+		for (int i = 0; i < 400; i++) {
+			Frames(1);
+			low = Mathf.Min(low, buoy.transform.position.y);
+			high = Mathf.Max(high, buoy.transform.position.y);
+			Assert.InRange(boat.transform.position.y, 4.5f, 5.5f);
+		}
+		Assert.InRange(low, -0.5f, -0.4f);
+		Assert.InRange(high, 0.4f, 0.5f);
+	}
+
+	[Fact]
+	public void AStoneOnlyChipsACrateAnArrowBreaksItForGood()
+	{
+		Play(level => {
+			GameObject crate = Box("crate", level, new Vector3(0, 1, 6), new Vector3(2, 2, 1), false, "Breakable");
+			Breakable b = crate.AddComponent<Breakable>();
+			b.minPower = 3;
+			b.explosion = (GameObject)Resources.Load("Prefabs/Effects/Particles/Explosion/plankExplosion");
+			b.impact = (GameObject)Resources.Load("Prefabs/Effects/Particles/Smoke/impactSmoke");
+		});
+		Frames(60);
+		foreach (ItemName item in new[] { ItemName.Stones, ItemName.Arrow }) {
+			SaveData.hero.EnableItem(item);
+			SaveData.hero.items[(int)item].ammo = 5;
+			SaveData.controls.secondary = item;
+			EngineHost.Press("Fire2");
+			Frames(60);
+			Press("Fire1");
+			EngineHost.Release("Fire2");
+			Frames(30);
+			Assert.Equal(item == ItemName.Stones, (bool)GameObject.Find("eagleIsland/crate"));
+		}
+		Assert.NotNull(GameObject.Find("dynamic/impactSmoke(Clone)"));
+		Assert.NotNull(GameObject.Find("dynamic/plankExplosion(Clone)"));
+		Assert.Equal("destroy", SaveData.items["eagleIsland/crate"]);
+		StoryManager.Get().LoadLevel("eagleIsland");
+		Frames(90);
+		Assert.Null(GameObject.Find("eagleIsland/crate"));
+	}
 }

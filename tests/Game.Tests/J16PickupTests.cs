@@ -67,6 +67,11 @@ public class J16PickupTests : GameTest
 
 		WalkToDialog("Arrows.");
 		Assert.Equal(ammo + 5, SaveData.hero.items[2].ammo);
+		Transform taken = GameObject.Find("dynamic/takenItem(Clone)/takenMesh").transform;
+		Assert.NotNull(taken.GetComponent<MeshRenderer>());
+		Assert.Null(taken.GetComponentInChildren<Collider>());
+		Assert.True(taken.position.y > GameObject.FindGameObjectWithTag("Player").transform.position.y + 1f, "shown above the hero");
+		Assert.Contains("Arrows", EngineHost.GuiTexts);
 		WalkToDialog("A blue flower for my collection.");
 		Assert.Equal(1, SaveData.flowers["blueFlower"]);
 		WalkToDialog("A painting of the guild! It is worth a lot.");
@@ -147,5 +152,22 @@ public class J16PickupTests : GameTest
 		Assert.True(chest.IsOpened());
 		Assert.Equal(money + 10, SaveData.hero.money);
 		Assert.Equal("opened", SaveData.items["eagleIsland/chest"]);
+	}
+
+	[Fact]
+	public void DropsAreArrowsAndBombsOnlyOnceTheHeroHasThemAndAreNotSaved()
+	{
+		for (int pass = 0; pass < 2; pass++) {
+			for (int i = 0; i < 30; i++) Utils.GenerateItem(Vector3.zero);
+			Frames(1);
+			PickableItem[] drops = Object.FindObjectsOfType<PickableItem>();
+			string[] names = drops.Select(d => d.nameItem).Distinct().OrderBy(n => n).ToArray();
+			Assert.Equal(pass == 0 ? new[] { "apple", "magnetite" } : new[] { "apple", "arrows", "bomb", "magnetite" }, names);
+			Assert.All(drops, d => Assert.False(d.registerDestruction));
+			Assert.All(drops, d => Assert.True(d.rigidbody.velocity.y > 0f));
+			foreach (PickableItem d in drops) Object.Destroy(d.gameObject);
+			SaveData.hero.EnableItem(ItemName.Arrow);
+			SaveData.hero.EnableItem(ItemName.Bomb);
+		}
 	}
 }
