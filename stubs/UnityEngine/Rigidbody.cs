@@ -69,6 +69,8 @@ namespace UnityEngine
 				rest -= Vector3.Dot(rest, n) * n;
 				float vn = Vector3.Dot(velocity, n);
 				if (vn < 0f) velocity -= vn * n;
+				Vector3 slide = velocity - Vector3.Dot(velocity, n) * n;
+				if (vn < 0f && slide.sqrMagnitude > 0f) velocity -= slide * Mathf.Min(1f, 0.6f * -vn / slide.magnitude);
 			}
 			transform.position = start + moved;
 		}

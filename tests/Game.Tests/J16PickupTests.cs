@@ -155,16 +155,19 @@ public class J16PickupTests : GameTest
 	}
 
 	[Fact]
-	public void DropsAreArrowsAndBombsOnlyOnceTheHeroHasThemAndAreNotSaved()
+	public void DropsAreThrownNearbyArrowsAndBombsOnlyOnceTheHeroHasThemAndAreNotSaved()
 	{
+		BoxCollider ground = new GameObject("ground").AddComponent<BoxCollider>();
+		ground.center = new Vector3(0, -0.5f, 0);
+		ground.size = new Vector3(100, 1, 100);
 		for (int pass = 0; pass < 2; pass++) {
 			for (int i = 0; i < 30; i++) Utils.GenerateItem(Vector3.zero);
-			Frames(1);
+			Frames(120);
 			PickableItem[] drops = Object.FindObjectsOfType<PickableItem>();
 			string[] names = drops.Select(d => d.nameItem).Distinct().OrderBy(n => n).ToArray();
 			Assert.Equal(pass == 0 ? new[] { "apple", "magnetite" } : new[] { "apple", "arrows", "bomb", "magnetite" }, names);
 			Assert.All(drops, d => Assert.False(d.registerDestruction));
-			Assert.All(drops, d => Assert.True(d.rigidbody.velocity.y > 0f));
+			Assert.All(drops, d => Assert.InRange(d.transform.position.magnitude, 0.1f, 3f));
 			foreach (PickableItem d in drops) Object.Destroy(d.gameObject);
 			SaveData.hero.EnableItem(ItemName.Arrow);
 			SaveData.hero.EnableItem(ItemName.Bomb);
