@@ -25,6 +25,7 @@ namespace UnityEngine
 			public Animator owner;
 			public Dictionary<string, float> values = new Dictionary<string, float>();
 			public Dictionary<AvatarIKGoal, Vector3> ik = new Dictionary<AvatarIKGoal, Vector3>();
+			public HashSet<string> triggers = new HashSet<string>();
 		}
 
 		Table table;
@@ -96,6 +97,7 @@ namespace UnityEngine
 			if (playing == null) { playing = w[0]; played = 0f; }
 			state = w[0];
 			Curves(w, played, played += deltaTime * speed);
+			if (played >= Num(w[2]) && Values().triggers.Remove(w[1].Split('=')[0])) Values().values[w[1].Split('=')[0]] = 0f;
 			string[] after = Find(null);
 			if (after == null || after[0] != playing) { Curves(w, -1f, -1f); playing = null; }
 		}
@@ -110,7 +112,7 @@ namespace UnityEngine
 
 		public float GetFloat(string name) { return Get(name); }
 
-		public void SetTrigger(string name) { Values().values[name] = 1f; }
+		public void SetTrigger(string name) { Values().values[name] = 1f; Values().triggers.Add(name); }
 
 		public void SetLayerWeight(int layerIndex, float weight) { }
 
