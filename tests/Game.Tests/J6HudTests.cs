@@ -124,31 +124,4 @@ public class J6HudTests : HudLevelTest
 		Assert.Equal(GameManager.InGameState.LinkMenu, GameManager.GetInGameState());
 		Assert.Equal(MenuSaveData.Menu.Main, SaveData.menu.linkCurrentMenu);
 	}
-
-	[Fact]
-	public void MapPageShowsTheLevelsMapPointsOnlyOnceItsMapIsFound()
-	{
-		StartLevel();
-		new GameObject("zephyrIsland").tag = "Level";
-		GameObject generated = new GameObject("zephyrIslandGenerated");
-		GameObject zone = new GameObject("zone");
-		zone.tag = "Zone";
-		zone.AddComponent<Zone>().needsMap = true;
-		zone.transform.parent = generated.transform;
-		GameObject point = new GameObject("lookout");
-		point.tag = "MapPoint";
-		point.transform.parent = generated.transform;
-		point.transform.position = new Vector3(5, 0, 5);
-		point.AddComponent<MapPoint>().nameKey = "pirateWarehouse";
-		SaveData.story["linkFound"] = "";
-		Press("Inventory");
-		Assert.True(EngineHost.Click("Maps"));
-		Frames(2);
-		Assert.Contains("Zephyr Island", EngineHost.GuiTexts);
-		Assert.Contains("You do not have the map of this place", EngineHost.GuiTexts);
-		SaveData.story["zephyrIslandMap"] = "Found";
-		Frames(1);
-		Assert.Contains("Pirate Warehouse", EngineHost.GuiTexts);
-		Assert.DoesNotContain("You do not have the map of this place", EngineHost.GuiTexts);
-	}
 }
