@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve]; ..." plays the first state whose parameter holds, sends its events and sets its curves (1 inside the window).
+// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone (localPosition inside the window, else zero).
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -79,9 +79,18 @@ namespace UnityEngine
 			for (int i = 3; i < w.Length; i++)
 			{
 				string[] tm = w[i].Split(':');
+				if (tm.Length < 2) continue;
 				string[] window = tm[0].Split('-');
-				if (window.Length == 2)
-					Values().values[tm[1]] = to >= Num(window[0]) && to < Num(window[1]) ? 1f : 0f;
+				string[] curve = tm[1].Split('=');
+				bool inside = window.Length == 2 && to >= Num(window[0]) && to < Num(window[1]);
+				if (window.Length == 2 && curve[0][0] == '@')
+				{
+					Transform bone = transform.Find(curve[0].Substring(1));
+					string[] v = curve[1].Trim('(', ')').Split(',');
+					if (bone) bone.localPosition = inside ? new Vector3(Num(v[0]), Num(v[1]), Num(v[2])) : Vector3.zero;
+				}
+				else if (window.Length == 2)
+					Values().values[curve[0]] = inside ? (curve.Length > 1 ? Num(curve[1]) : 1f) : 0f;
 				else if (from >= 0f && Num(tm[0]) > from && Num(tm[0]) <= to)
 					gameObject.SendMessage(tm[1], null, SendMessageOptions.DontRequireReceiver);
 			}
@@ -95,6 +104,7 @@ namespace UnityEngine
 			if (w == null) return;
 			if (playing == null) { playing = w[0]; played = 0f; }
 			state = w[0];
+			if (w[w.Length - 1] == "loop" && played >= Num(w[2])) played = 0f;
 			Curves(w, played, played += deltaTime * speed);
 			string[] after = Find(null);
 			if (after == null || after[0] != playing) { Curves(w, -1f, -1f); playing = null; }

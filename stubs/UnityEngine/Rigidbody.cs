@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody (see README): a non-kinematic body moves by its velocity, forces and gravity, and stops at solid colliders.
+// Stand-in for Unity's Rigidbody (see README): a non-kinematic body moves by its velocity, forces and gravity, stops at solid colliders and is slowed by friction on the ground.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,6 +13,7 @@ namespace UnityEngine
 		public bool isKinematic;
 		public bool freezeRotation;
 		Vector3 force;
+		const float Friction = 0.6f;
 
 		public void AddForce(Vector3 f)
 		{
@@ -69,6 +70,8 @@ namespace UnityEngine
 				rest -= Vector3.Dot(rest, n) * n;
 				float vn = Vector3.Dot(velocity, n);
 				if (vn < 0f) velocity -= vn * n;
+				Vector3 slide = velocity - Vector3.Dot(velocity, n) * n;
+				if (n.y > 0.5f && slide.sqrMagnitude > 0f) velocity -= slide * Mathf.Min(1f, Friction * Physics.gravity.magnitude * dt / slide.magnitude);
 			}
 			transform.position = start + moved;
 		}

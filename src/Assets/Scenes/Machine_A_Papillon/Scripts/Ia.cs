@@ -663,7 +663,7 @@ public class Ia : PausableMonoBehaviour
 	
 	        GameObject nearestPath = null;
 	        Vector3 pos = transform.position;
-	        float minDist = normalPathMaxDistance;
+	        float minDist = normalPathMaxDistance * normalPathMaxDistance;
 	
 			foreach(Collider c in colliders)
 	        {
