@@ -86,4 +86,84 @@ public class J14GuardTests : GameTest
 		Assert.True(guard.IsAlerted());
 		Assert.True(hero.GetLife() < SaveData.hero.lifeMax);
 	}
+
+	[Fact]
+	public void GuardFightsTheHeroAtCloseRange()
+	{
+		MainCharacterControl hero = StartLevel(new Vector3(20, 0, 21.8f));
+		Ia guard = Guard(new Vector3(20, 0, 20), null);
+		guard.ammo = 0;
+		Frames(60);
+		Assert.True(guard.IsAlerted());
+		Frames(600);
+		Assert.True(hero.GetLife() < SaveData.hero.lifeMax);
+	}
+
+	[Fact]
+	public void HitsStunAGuardUntilItIsKnockedOutUnlessItBlocks()
+	{
+		StartLevel(new Vector3(0, 0, 0));
+		Ia guard = Guard(new Vector3(60, 0, 60), null), blocker = Guard(new Vector3(60, 0, 40), null);
+		Frames(2);
+		guard.SetDamage(1, new Vector3(3, 0, 0));
+		Assert.Equal(Ia.State.Stunned, guard.GetState());
+		Frames(60);
+		Assert.NotEqual(Ia.State.Stunned, guard.GetState());
+		guard.SetDamage(4, new Vector3(3, 0, 0));
+		Assert.True(guard.IsKO());
+		blocker.SetBlockState();
+		blocker.SetDamage(10, new Vector3(3, 0, 0));
+		Assert.Equal(Ia.State.Stunned, blocker.GetState());
+		Assert.False(blocker.IsKO());
+	}
+
+	[Fact]
+	public void GuardsWonderAtAStoneSleepAtTheFluteAndWake()
+	{
+		StartLevel(new Vector3(0, 0, 0));
+		Ia guard = Guard(new Vector3(60, 0, 60), null), sleeper = Guard(new Vector3(64, 0, 60), null);
+		Frames(2);
+		sleeper.SetSleepState(Vector3.zero);
+		GameObject stone = (GameObject)Object.Instantiate(Resources.Load("Prefabs/Items/slingStoneRoot"), new Vector3(62, 2, 63), Quaternion.identity);
+		stone.GetComponent<Projectile>().v0 = new Vector3(0, -10, 0);
+		Frames(30);
+		Assert.Equal(Ia.State.Wonder, guard.GetState());
+		Assert.Equal(Ia.State.Sleep, sleeper.GetState());
+		Ia listener = Guard(new Vector3(60, 0, 20), null);
+		Frames(2);
+		Object.Instantiate(Resources.Load("Prefabs/Utils/musicEcho"), new Vector3(62, 0, 20), Quaternion.identity);
+		Frames(5);
+		Assert.Equal(Ia.State.Sleep, listener.GetState());
+		listener.keepCalm = true;
+		Frames(2);
+		Assert.Equal(Ia.State.Normal, listener.GetState());
+	}
+
+	[Fact]
+	public void PauseFreezesAGuardAndUnpauseGivesItsVelocityBack()
+	{
+		StartLevel(new Vector3(0, 0, 0));
+		Ia guard = Guard(new Vector3(60, 0, 60), Path(new Vector3(60, 0, 60), new Vector3(60, 0, 70)));
+		Frames(60);
+		Vector3 velocity = guard.rigidbody.velocity, at = guard.transform.position;
+		MasterManager.Get().pause = true;
+		Frames(30);
+		Assert.True(guard.rigidbody.isKinematic);
+		Assert.Equal(at.z, guard.transform.position.z, 2);
+		MasterManager.Get().pause = false;
+		Frames(1);
+		Assert.Equal(velocity.z, guard.rigidbody.velocity.z, 2);
+		Frames(30);
+		Assert.True(guard.transform.position.z > at.z + 0.3f);
+	}
+
+	[Fact]
+	public void GuardWithoutPathTakesTheNearestPathPointWithinFiveMetres()
+	{
+		StartLevel(new Vector3(0, 0, 0));
+		Path(new Vector3(62, 0, 63), new Vector3(70, 0, 63));
+		Ia guard = Guard(new Vector3(60, 0, 60), null);
+		Frames(1);
+		Assert.True(Vector3.Distance(new Vector3(62, 0, 63), guard.transform.position) < 0.1f);
+	}
 }
