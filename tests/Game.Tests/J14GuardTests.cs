@@ -111,6 +111,9 @@ public class J14GuardTests : GameTest
 		Assert.NotEqual(Ia.State.Stunned, guard.GetState());
 		guard.SetDamage(4, new Vector3(3, 0, 0));
 		Assert.True(guard.IsKO());
+		Ia watcher = Guard(new Vector3(guard.transform.position.x, 0, 54), null);
+		Frames(120);
+		Assert.Equal(Ia.State.Wonder, watcher.GetState());
 		blocker.SetBlockState();
 		blocker.SetDamage(10, new Vector3(3, 0, 0));
 		Assert.Equal(Ia.State.Stunned, blocker.GetState());
