@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone (localPosition inside the window, else zero).
+// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone from its rest place by (x,y,z) inside the window.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -25,6 +25,7 @@ namespace UnityEngine
 			public Animator owner;
 			public Dictionary<string, float> values = new Dictionary<string, float>();
 			public Dictionary<AvatarIKGoal, Vector3> ik = new Dictionary<AvatarIKGoal, Vector3>();
+			public Dictionary<Transform, Vector3> rest = new Dictionary<Transform, Vector3>();
 		}
 
 		Table table;
@@ -87,7 +88,8 @@ namespace UnityEngine
 				{
 					Transform bone = transform.Find(curve[0].Substring(1));
 					string[] v = curve[1].Trim('(', ')').Split(',');
-					if (bone) bone.localPosition = inside ? new Vector3(Num(v[0]), Num(v[1]), Num(v[2])) : Vector3.zero;
+					if (bone && !Values().rest.ContainsKey(bone)) Values().rest[bone] = bone.localPosition;
+					if (bone) bone.localPosition = Values().rest[bone] + (inside ? new Vector3(Num(v[0]), Num(v[1]), Num(v[2])) : Vector3.zero);
 				}
 				else if (window.Length == 2)
 					Values().values[curve[0]] = inside ? (curve.Length > 1 ? Num(curve[1]) : 1f) : 0f;

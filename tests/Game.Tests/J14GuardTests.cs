@@ -100,6 +100,22 @@ public class J14GuardTests : GameTest
 	}
 
 	[Fact]
+	public void HeroKnocksAGuardOutWithTheBo()
+	{
+		MainCharacterControl hero = StartLevel(new Vector3(60, 0, 58.5f));
+		SaveData.hero.EnableItem(ItemName.Bo);
+		Ia guard = Guard(new Vector3(60, 0, 60), null);
+		Press("Fire1");
+		Frames(20);
+		Assert.Equal(Ia.State.Stunned, guard.GetState());
+		for (int i = 0; i < 4; i++) {
+			Press("Fire1");
+			Frames(20);
+		}
+		Assert.True(guard.IsKO());
+	}
+
+	[Fact]
 	public void HitsStunAGuardUntilItIsKnockedOutUnlessItBlocks()
 	{
 		StartLevel(new Vector3(0, 0, 0));
