@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve]; ..." plays the first state whose parameter holds, sends its events and sets its curves (1 inside the window).
+// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone from its rest place by (x,y,z) inside the window.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -26,6 +26,7 @@ namespace UnityEngine
 			public Dictionary<string, float> values = new Dictionary<string, float>();
 			public Dictionary<AvatarIKGoal, Vector3> ik = new Dictionary<AvatarIKGoal, Vector3>();
 			public HashSet<string> triggers = new HashSet<string>();
+			public Dictionary<Transform, Vector3> rest = new Dictionary<Transform, Vector3>();
 		}
 
 		Table table;
@@ -80,9 +81,19 @@ namespace UnityEngine
 			for (int i = 3; i < w.Length; i++)
 			{
 				string[] tm = w[i].Split(':');
+				if (tm.Length < 2) continue;
 				string[] window = tm[0].Split('-');
-				if (window.Length == 2)
-					Values().values[tm[1]] = to >= Num(window[0]) && to < Num(window[1]) ? 1f : 0f;
+				string[] curve = tm[1].Split('=');
+				bool inside = window.Length == 2 && to >= Num(window[0]) && to < Num(window[1]);
+				if (window.Length == 2 && curve[0][0] == '@')
+				{
+					Transform bone = transform.Find(curve[0].Substring(1));
+					string[] v = curve[1].Trim('(', ')').Split(',');
+					if (bone && !Values().rest.ContainsKey(bone)) Values().rest[bone] = bone.localPosition;
+					if (bone) bone.localPosition = Values().rest[bone] + (inside ? new Vector3(Num(v[0]), Num(v[1]), Num(v[2])) : Vector3.zero);
+				}
+				else if (window.Length == 2)
+					Values().values[curve[0]] = inside ? (curve.Length > 1 ? Num(curve[1]) : 1f) : 0f;
 				else if (from >= 0f && Num(tm[0]) > from && Num(tm[0]) <= to)
 					gameObject.SendMessage(tm[1], null, SendMessageOptions.DontRequireReceiver);
 			}
@@ -96,6 +107,7 @@ namespace UnityEngine
 			if (w == null) return;
 			if (playing == null) { playing = w[0]; played = 0f; }
 			state = w[0];
+			if (w[w.Length - 1] == "loop" && played >= Num(w[2])) played = 0f;
 			Curves(w, played, played += deltaTime * speed);
 			if (played >= Num(w[2]) && Values().triggers.Remove(w[1].Split('=')[0])) Values().values[w[1].Split('=')[0]] = 0f;
 			string[] after = Find(null);
