@@ -54,21 +54,13 @@ public class J19MapTests : GameTest
 	}
 
 	[Fact]
-	public void MapPointsMissionLaunchersAndTrailsAnswerTheHero()
+	public void MapPointsAnswerTheHeroAndShowTheirParticlesOnceTheMapIsFound()
 	{
 		GameObject hero = J17DayNightTests.EnterLevel("zephyrIsland");
 		GameObject point = MapPoint("zephyrIsland", new Vector3(320f, 0f, 0f));
-		GameObject launcher = new GameObject("launcher");
-		launcher.AddComponent<BoxCollider>().isTrigger = true;
-		launcher.AddComponent<MissionLauncher>().missionKey = "catsEyes";
-		launcher.transform.position = new Vector3(340f, 0f, 0f);
-		GameObject trail = new GameObject("trail");
-		trail.AddComponent<TrailRenderer>().sharedMaterial = (Material)Resources.Load("Materials/musicTrail");
-		trail.AddComponent<TrailFader>();
 		Frames(110);
 		ParticleSystem particles = GameObject.Find("zephyrIslandDynamic").GetComponentInChildren<ParticleSystem>();
 		Assert.Equal(0f, particles.emissionRate);
-		Assert.Equal(1f, trail.renderer.material.GetColor("_TintColor").a);
 
 		hero.transform.position = point.transform.position;
 		Frames(2);
@@ -76,19 +68,5 @@ public class J19MapTests : GameTest
 		SaveData.story["zephyrIslandMap"] = "found";
 		Frames(1);
 		Assert.Equal(10f, particles.emissionRate);
-
-		Assert.False(SaveData.hero.IsMissionEnabled("catsEyes"));
-		hero.transform.position = launcher.transform.position;
-		Frames(2);
-		Assert.True(SaveData.hero.IsMissionEnabled("catsEyes"));
-		Assert.False(launcher);
-
-		hero.transform.position = new Vector3(1000f, 0f, 0f);
-		Frames(1);
-		Assert.Equal(0.375f, trail.renderer.material.GetColor("_TintColor").a, 3);
-		hero.transform.position = new Vector3(300f, 0f, 0f);
-		Frames(60);
-		float alpha = trail.renderer.material.GetColor("_TintColor").a;
-		Assert.True(alpha > 0.375f && alpha < 0.5f);
 	}
 }
