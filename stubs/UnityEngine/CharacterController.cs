@@ -67,9 +67,7 @@ namespace UnityEngine
 				if (n.y > 0.5f) flags |= CollisionFlags.Below;
 				else if (n.y < -0.5f) flags |= CollisionFlags.Above;
 				else flags |= CollisionFlags.Sides;
-				Vector3 hc, he;
-				hit.World(out hc, out he);
-				hits.Add(new ControllerColliderHit { controller = this, collider = hit, normal = n, point = Physics.Closest(hc, he, center0 + moved - new Vector3(n.x * ext.x, n.y * ext.y, n.z * ext.z)), moveDirection = motion.normalized, moveLength = motion.magnitude });
+				hits.Add(new ControllerColliderHit { controller = this, collider = hit, normal = n, point = hit.ClosestPoint(center0 + moved - new Vector3(n.x * ext.x, n.y * ext.y, n.z * ext.z)), moveDirection = motion.normalized, moveLength = motion.magnitude });
 				rest = dir * (len - go);
 				rest -= Vector3.Dot(rest, n) * n;
 			}

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider, PhysicMaterial (see README): world bounds as axis-aligned boxes.
+// Stand-in for Unity's Collider, BoxCollider, SphereCollider, CapsuleCollider, MeshCollider, PhysicMaterial (see README): world bounds as axis-aligned boxes; a turned BoxCollider (a slope) is met on its own faces by casts and sphere checks.
 namespace UnityEngine
 {
 	public class Collider : Component
@@ -18,6 +18,21 @@ namespace UnityEngine
 		internal virtual void World(out Vector3 center, out Vector3 extents)
 		{
 			BoxWorld(Vector3.zero, Vector3.one, out center, out extents);
+		}
+
+		// The distance t along dir at which a box of half size ext meets this collider, and the face normal met.
+		internal virtual bool Cast(Vector3 o, Vector3 ext, Vector3 dir, float tolerance, out float t, out Vector3 n)
+		{
+			Vector3 c, e;
+			World(out c, out e);
+			return Physics.RayBox(o, dir, c - e - ext, c + e + ext, tolerance, out t, out n);
+		}
+
+		internal virtual Vector3 ClosestPoint(Vector3 p)
+		{
+			Vector3 c, e;
+			World(out c, out e);
+			return Physics.Closest(c, e, p);
 		}
 
 		internal void BoxWorld(Vector3 localCenter, Vector3 size, out Vector3 center, out Vector3 extents)
@@ -69,6 +84,43 @@ namespace UnityEngine
 		internal override void World(out Vector3 c, out Vector3 e)
 		{
 			BoxWorld(center, size, out c, out e);
+		}
+
+		// A box turned off the world axes (a slope) is met on its own faces: casts are made in its frame.
+		bool Turned(out Quaternion q, out Vector3 c, out Vector3 h)
+		{
+			q = transform.rotation;
+			c = transform.TransformPoint(center);
+			h = new Vector3(size.x * Scale(Vector3.right), size.y * Scale(Vector3.up), size.z * Scale(Vector3.forward)) * 0.5f;
+			return !Aligned(q * Vector3.right) || !Aligned(q * Vector3.up);
+		}
+
+		static bool Aligned(Vector3 v)
+		{
+			return Mathf.Max(Mathf.Abs(v.x), Mathf.Max(Mathf.Abs(v.y), Mathf.Abs(v.z))) > 0.9999f;
+		}
+
+		static Vector3 Abs(Vector3 v)
+		{
+			return new Vector3(Mathf.Abs(v.x), Mathf.Abs(v.y), Mathf.Abs(v.z));
+		}
+
+		internal override bool Cast(Vector3 o, Vector3 ext, Vector3 dir, float tolerance, out float t, out Vector3 n)
+		{
+			Quaternion q; Vector3 c, h;
+			if (!Turned(out q, out c, out h)) return base.Cast(o, ext, dir, tolerance, out t, out n);
+			Quaternion iq = Quaternion.Inverse(q);
+			Vector3 e = Abs(iq * new Vector3(ext.x, 0f, 0f)) + Abs(iq * new Vector3(0f, ext.y, 0f)) + Abs(iq * new Vector3(0f, 0f, ext.z));
+			bool met = Physics.RayBox(iq * (o - c), iq * dir, -h - e, h + e, tolerance, out t, out n);
+			n = q * n;
+			return met;
+		}
+
+		internal override Vector3 ClosestPoint(Vector3 p)
+		{
+			Quaternion q; Vector3 c, h;
+			if (!Turned(out q, out c, out h)) return base.ClosestPoint(p);
+			return c + q * Physics.Closest(Vector3.zero, h, Quaternion.Inverse(q) * (p - c));
 		}
 	}
 

@@ -105,9 +105,7 @@ namespace UnityEngine
 			Vector3 dir = direction / len;
 			Collider col; float t; Vector3 n;
 			if (!Sweep(center, ext, dir, distance, 0f, Live(), c => !InMask(c, layerMask), out col, out t, out n)) return false;
-			Vector3 c0, e0;
-			col.World(out c0, out e0);
-			hitInfo = new RaycastHit { collider = col, distance = t, normal = n, point = Closest(c0, e0, center + dir * t) };
+			hitInfo = new RaycastHit { collider = col, distance = t, normal = n, point = col.ClosestPoint(center + dir * t) };
 			return true;
 		}
 
@@ -117,10 +115,8 @@ namespace UnityEngine
 			foreach (Collider c in colliders)
 			{
 				if (skip(c)) continue;
-				Vector3 bc, be;
-				c.World(out bc, out be);
 				float t; Vector3 n;
-				if (RayBox(center, dir, bc - be - ext, bc + be + ext, tolerance, out t, out n) && t <= distance && t < hitT)
+				if (c.Cast(center, ext, dir, tolerance, out t, out n) && t <= distance && t < hitT)
 				{
 					hit = c; hitT = t; hitN = n;
 				}
@@ -133,7 +129,7 @@ namespace UnityEngine
 			return i == 0 ? v.x : i == 1 ? v.y : v.z;
 		}
 
-		static bool RayBox(Vector3 o, Vector3 d, Vector3 min, Vector3 max, float tolerance, out float t, out Vector3 n)
+		internal static bool RayBox(Vector3 o, Vector3 d, Vector3 min, Vector3 max, float tolerance, out float t, out Vector3 n)
 		{
 			float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
 			int axis = -1;
@@ -165,9 +161,7 @@ namespace UnityEngine
 
 		static bool SphereTouches(Collider c, Vector3 p, float radius)
 		{
-			Vector3 bc, be;
-			c.World(out bc, out be);
-			return (Closest(bc, be, p) - p).sqrMagnitude <= radius * radius;
+			return (c.ClosestPoint(p) - p).sqrMagnitude <= radius * radius;
 		}
 
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers)

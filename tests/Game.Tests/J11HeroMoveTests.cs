@@ -91,6 +91,24 @@ public class J11HeroMoveTests : GameTest
 	}
 
 	[Fact]
+	public void HeroFallingOnASteepSlopeSlidesDownItAndLands()
+	{
+		MainCharacterControl hero = SpawnHero();
+		Box("slope", new Vector3(0, 5, 8), new Vector3(10, 1, 20)).transform.rotation = Quaternion.Euler(-70, 0, 0);
+		hero.transform.position = new Vector3(0, 14, 9);
+		Frames(60);
+		Assert.Equal(MainCharacterControl.State.Slide, hero.GetState());
+		Vector3 start = hero.transform.position;
+		Frames(16);
+		Vector3 down = hero.transform.position - start;
+		Assert.True(down.y < -3f);
+		Assert.InRange(down.y / down.z, 2.5f, 3f);
+		Frames(20);
+		Assert.Equal(MainCharacterControl.State.Landing, hero.GetState());
+		Assert.Equal(0f, hero.transform.position.y, 1);
+	}
+
+	[Fact]
 	public void HeroRidesAMovingPlatform()
 	{
 		MainCharacterControl hero = SpawnHero();

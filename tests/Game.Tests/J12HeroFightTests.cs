@@ -55,6 +55,26 @@ public class J12HeroFightTests : GameTest
 	}
 
 	[Fact]
+	public void TheGrapplePullsTheHeroOntoAClimbableWallInItsRange()
+	{
+		MainCharacterControl hero = J11HeroMoveTests.SpawnHero();
+		J11HeroMoveTests.Box("wall", new Vector3(0, 30, 7), new Vector3(20, 60, 1), "Climbable");
+		SaveData.hero.EnableItem(ItemName.Grapple);
+		SaveData.controls.secondary = ItemName.Grapple;
+		EngineHost.SetAxis("Mouse Y", 1f);
+		Frames(10);
+		EngineHost.SetAxis("Mouse Y", 0f);
+		EngineHost.Press("Fire2");
+		Frames(60);
+		Press("Fire1");
+		Assert.Equal(MainCharacterControl.State.Graple, hero.GetState());
+		Frames(10);
+		Assert.Equal(MainCharacterControl.State.Climb, hero.GetState());
+		Assert.InRange(hero.transform.position.z, 6f, 6.5f);
+		Assert.True(hero.transform.position.y > 1.5f);
+	}
+
+	[Fact]
 	public void TheFluteMovesTheDayOn()
 	{
 		J11HeroMoveTests.SpawnHero();

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -32,5 +33,29 @@ public class J13HeroActionTests : GameTest
 		Press("Fire1");
 		Assert.False(locked.IsOpened());
 		Assert.True(MasterManager.GetDialogPlayer().IsPlaying());
+	}
+
+	[Fact]
+	public void Fire1NearASavePointOpensTheSaveMenuAndNearATextPlaysItsDialog()
+	{
+		MainCharacterControl hero = J11HeroMoveTests.SpawnHero();
+		GameObject savePoint = J11HeroMoveTests.Box("savePoint", Vector3.zero, new Vector3(2, 2, 2), "SavePoint", true);
+		Frames(3);
+		Press("Fire1");
+		Assert.Equal(MenuManager.MenuState.Save, MenuManager.Get().state);
+		Assert.NotNull(Camera.main.GetComponent<MouseCameraControl>().screenShot);
+		Frames(2);
+		Assert.Equal(5, EngineHost.GuiTexts.Count(t => t == "Empty slot"));
+		Press("Start");
+		Object.Destroy(savePoint);
+
+		GameObject sign = new GameObject("sign");
+		sign.AddComponent<Text>().key = "constructionPanel";
+		J11HeroMoveTests.Box("trigger", Vector3.zero, new Vector3(2, 2, 2), "Text", true).transform.parent = sign.transform;
+		Frames(3);
+		Assert.Equal(Action.Look, hero.action);
+		Press("Fire1");
+		Assert.True(MasterManager.GetDialogPlayer().IsPlaying());
+		Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
 	}
 }
