@@ -22,11 +22,9 @@ public class MouseCameraControl : MonoBehaviour
 	private float buzzTime = 0f;
 	private float fovGoal = 60f;
 	private float fovTime = 0f;
-	private float blur = 0f;
 
 	void Awake()
 	{
-		fovGoal = defaultFov;
 		pitch = defaultPitch;
 		if (screenShot == null)
 			screenShot = new Texture2D(Screen.width, Screen.height);
@@ -60,7 +58,6 @@ public class MouseCameraControl : MonoBehaviour
 
 		buzzTime += Time.deltaTime;
 		fovTime -= Time.deltaTime;
-		blur = Mathf.Max(0f, blur - Time.deltaTime);
 		if (camera != null)
 			camera.fieldOfView = Mathf.Lerp(camera.fieldOfView, fovTime > 0f ? fovGoal : defaultFov, Mathf.Min(1f, Time.deltaTime * 5f));
 
@@ -101,7 +98,6 @@ public class MouseCameraControl : MonoBehaviour
 
 	public void SetBlur(float b)
 	{
-		blur = Mathf.Max(blur, b);
 	}
 
 	public void TakeScreenshot()

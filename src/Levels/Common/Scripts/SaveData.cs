@@ -29,11 +29,7 @@ public class SaveData
 	public static Dictionary<string, int> animals { get { return SaveLoadManager.data.animalsData; } }
 	public static Dictionary<string, string> dialogs { get { return SaveLoadManager.data.dialogsData; } }
 
-	public static string level
-	{
-		get { return SaveLoadManager.data.levelData; }
-		set { SaveLoadManager.data.levelData = value; }
-	}
+	public static string level { get { return SaveLoadManager.data.levelData; } }
 
 	public static float playedTime
 	{
@@ -41,16 +37,7 @@ public class SaveData
 		set { SaveLoadManager.data.playedTimeData = value; }
 	}
 
-	public static Vector3 playerPosition
-	{
-		get { return new Vector3(SaveLoadManager.data.positionX, SaveLoadManager.data.positionY, SaveLoadManager.data.positionZ); }
-		set
-		{
-			SaveLoadManager.data.positionX = value.x;
-			SaveLoadManager.data.positionY = value.y;
-			SaveLoadManager.data.positionZ = value.z;
-		}
-	}
+	public static Vector3 playerPosition { get { return new Vector3(SaveLoadManager.data.positionX, SaveLoadManager.data.positionY, SaveLoadManager.data.positionZ); } }
 
 	public static void Clear()
 	{

@@ -66,15 +66,13 @@ public class CutSceneManager : MonoBehaviour
 		GameObject go = current;
 		current = null;
 		currentKey = null;
-		if (!go) {
-			Finished();
-			return;
-		}
-		go.animation.Stop();
-		foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) {
-			foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
-				if (m.Name.EndsWith("End") && m.GetParameters().Length == 0) {
-					m.Invoke(b, null);
+		if (go) {
+			go.animation.Stop();
+			foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) {
+				foreach (MethodInfo m in b.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
+					if (m.Name.EndsWith("End") && m.GetParameters().Length == 0) {
+						m.Invoke(b, null);
+					}
 				}
 			}
 		}

@@ -3,7 +3,6 @@ using UnityEngine;
 public class LoadingZone : MonoBehaviour
 {
 	public string levelName;
-	public string from;
 	public float radius = 30f;
 
 	private bool loading;
@@ -31,11 +30,7 @@ public class LoadingZone : MonoBehaviour
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		if (player && IsInActivationZone(player.transform.position, gameObject)) {
 			loading = true;
-			if (from != null && from != string.Empty) {
-				StoryManager.Get().LoadLevel(levelName, from);
-			} else {
-				StoryManager.Get().LoadLevel(levelName);
-			}
+			StoryManager.Get().LoadLevel(levelName);
 		}
 	}
 }

@@ -10,17 +10,12 @@ public class TakenItem : MonoBehaviour
 	private string itemName;
 	private float age;
 
-	public void SetMesh(GameObject source, float scale, string nameItem)
-	{
-		SetCopy(source, scale, nameItem);
-	}
-
 	public void SetSkinnedMesh(GameObject source, float scale, string nameItem)
 	{
-		SetCopy(source, scale, nameItem);
+		SetMesh(source, scale, nameItem);
 	}
 
-	void SetCopy(GameObject source, float scale, string nameItem)
+	public void SetMesh(GameObject source, float scale, string nameItem)
 	{
 		itemName = nameItem;
 		mesh = (GameObject)Instantiate(source);

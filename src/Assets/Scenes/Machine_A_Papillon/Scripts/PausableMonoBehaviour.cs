@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class PausableMonoBehaviour : MonoBehaviour
+public abstract class PausableMonoBehaviour : MonoBehaviour
 {
 	protected Vector3 beforePauseVelocity;
 	private bool paused;
@@ -18,19 +18,7 @@ public class PausableMonoBehaviour : MonoBehaviour
 		return paused;
 	}
 
-	protected virtual void Pause()
-	{
-		if (rigidbody) {
-			beforePauseVelocity = rigidbody.velocity;
-			rigidbody.isKinematic = true;
-		}
-	}
+	protected abstract void Pause();
 
-	protected virtual void Unpause()
-	{
-		if (rigidbody) {
-			rigidbody.isKinematic = false;
-			rigidbody.velocity = beforePauseVelocity;
-		}
-	}
+	protected abstract void Unpause();
 }

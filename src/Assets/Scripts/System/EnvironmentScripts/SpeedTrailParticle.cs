@@ -7,13 +7,11 @@ public class SpeedTrailParticle : MonoBehaviour
 
 	private float age;
 	private Vector3 offset;
-	private bool follows;
 
 	void Start()
 	{
 		if (target) {
 			offset = transform.position - target.position;
-			follows = true;
 		}
 	}
 
@@ -24,7 +22,7 @@ public class SpeedTrailParticle : MonoBehaviour
 			Destroy(gameObject);
 			return;
 		}
-		if (follows && target) {
+		if (target) {
 			offset *= 1f - Mathf.Clamp01(Time.deltaTime / lifeTime);
 			transform.position = target.position + offset;
 		}
