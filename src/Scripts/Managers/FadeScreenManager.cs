@@ -52,8 +52,6 @@ public class FadeScreenManager : MonoBehaviour
 	{
 		if (factor >= 1f)
 			return;
-		if (fadeTexture == null)
-			fadeTexture = new Texture2D(1, 1);
 		GUI.depth = -100;
 		Color previous = GUI.color;
 		GUI.color = new Color(0f, 0f, 0f, 1f - factor);

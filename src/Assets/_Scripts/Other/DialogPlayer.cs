@@ -29,12 +29,7 @@ public class DialogPlayer : MonoBehaviour
 	{
 		if (dialog == null) {
 			dialog = new Dialog();
-			TextAsset table = (TextAsset)Resources.Load("Texts/dialogs");
-			if (table != null && table.text.Trim().IndexOf('\n') > 0) {
-				dialog.LoadFromString(table.text.Replace("\r", string.Empty));
-			} else {
-				Debug.LogError("Dialog table Texts/dialogs missing or empty");
-			}
+			dialog.LoadFromString(((TextAsset)Resources.Load("Texts/dialogs")).text.Replace("\r", string.Empty));
 		}
 		return dialog;
 	}
