@@ -188,7 +188,7 @@ namespace UnityEngine
 					Advance(s, deltaTime, due);
 			foreach (AnimationClip.ClipEvent e in due)
 				if (gameObject)
-					gameObject.SendMessage(e.method, e.arg, SendMessageOptions.DontRequireReceiver);
+					gameObject.SendMessage(e.method, e.arg);
 		}
 
 		static void Advance(AnimationState s, float dt, List<AnimationClip.ClipEvent> due)

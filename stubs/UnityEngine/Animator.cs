@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace UnityEngine
 {
-	public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+	public enum AvatarIKGoal { LeftFoot, RightFoot }
 
 	public class Avatar : Object
 	{
@@ -95,7 +95,7 @@ namespace UnityEngine
 				else if (window.Length == 2)
 					Values().values[curve[0]] = inside ? (curve.Length > 1 ? Num(curve[1]) : 1f) : 0f;
 				else if (from >= 0f && Num(tm[0]) > from && Num(tm[0]) <= to)
-					gameObject.SendMessage(tm[1], null, SendMessageOptions.DontRequireReceiver);
+					gameObject.SendMessage(tm[1], null);
 			}
 		}
 

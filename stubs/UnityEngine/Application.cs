@@ -1,7 +1,7 @@
 // Stand-in for Unity's Application (see README): scene loading from the host's scene list, quit, URL and screenshot logs.
 namespace UnityEngine
 {
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum ThreadPriority { Low = 0, Normal = 2 }
 
 	public static class Application
 	{

@@ -21,10 +21,8 @@ namespace UnityEngine
 		public float volume = 1f;
 		public float pitch = 1f;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public bool ignoreListenerVolume;
-		public int priority = 128;
 		public float time;
 		bool playing;
 		bool awoke;

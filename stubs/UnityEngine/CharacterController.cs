@@ -21,7 +21,6 @@ namespace UnityEngine
 		public Vector3 moveDirection { get; internal set; }
 		public float moveLength { get; internal set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	public class CharacterController : Collider
@@ -31,7 +30,6 @@ namespace UnityEngine
 		public float height = 2f;
 		CollisionFlags flags;
 
-		public CollisionFlags collisionFlags { get { return flags; } }
 		public bool isGrounded { get { return (flags & CollisionFlags.Below) != 0; } }
 
 		internal override void World(out Vector3 c, out Vector3 e)
@@ -73,7 +71,7 @@ namespace UnityEngine
 			}
 			transform.position += moved;
 			foreach (ControllerColliderHit h in hits)
-				if (this && gameObject) gameObject.SendMessage("OnControllerColliderHit", h, SendMessageOptions.DontRequireReceiver);
+				if (this && gameObject) gameObject.SendMessage("OnControllerColliderHit", h);
 			return flags;
 		}
 	}

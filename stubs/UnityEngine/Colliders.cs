@@ -166,9 +166,6 @@ namespace UnityEngine
 
 	public enum PhysicMaterialCombine
 	{
-		Average,
-		Minimum,
-		Multiply,
-		Maximum
+		Average
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for Unity's Component and Behaviour (see README): the owner GameObject, lookups, Unity 4 shortcuts, enabled.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -13,15 +11,10 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return go.tag == tag; }
 
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-		public Component GetComponent(string type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
-
-		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, null, options); }
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.SendMessage(methodName, value, options); }
 
 		public Camera camera { get { return go.camera; } }
 		public Renderer renderer { get { return go.renderer; } }
@@ -30,7 +23,6 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return go.rigidbody; } }
 		public Collider collider { get { return go.collider; } }
 		public ParticleSystem particleSystem { get { return go.particleSystem; } }
-		public Light light { get { return go.light; } }
 
 		internal virtual void EngineFrame(float deltaTime) { }
 	}

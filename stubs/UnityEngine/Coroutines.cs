@@ -16,8 +16,6 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; internal set; }
@@ -34,18 +32,16 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get { return true; } }
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
 	}
 
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal static List<Coroutine> all = new List<Coroutine>();
-		internal const int Normal = 0, Fixed = 1, EndOfFrame = 2;
+		internal const int Normal = 0, EndOfFrame = 2;
 
 		MonoBehaviour owner;
 		IEnumerator routine;
-		internal string methodName;
 		object wait;
 		int waitFrame;
 		float until;
@@ -54,17 +50,15 @@ namespace UnityEngine
 		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
 		{
 			Coroutine c = new Coroutine { owner = owner, routine = routine };
-			string type = routine.GetType().Name;
-			if (type.StartsWith("<") && type.IndexOf('>') > 0) c.methodName = type.Substring(1, type.IndexOf('>') - 1);
 			all.Add(c);
 			c.Step();
 			return c;
 		}
 
-		internal static void Stop(MonoBehaviour owner, string methodName)
+		internal static void Stop(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in all)
-				if (ReferenceEquals(c.owner, owner) && (methodName == null || c.methodName == methodName)) c.done = true;
+				if (ReferenceEquals(c.owner, owner)) c.done = true;
 		}
 
 		void Step()
@@ -86,7 +80,6 @@ namespace UnityEngine
 
 		bool Ready(int phase)
 		{
-			if (wait is WaitForFixedUpdate) return phase == Fixed;
 			if (wait is WaitForEndOfFrame) return phase == EndOfFrame;
 			if (phase != Normal || Time.frameCount <= waitFrame) return false;
 			if (wait is WaitForSeconds) return Time.time >= until;

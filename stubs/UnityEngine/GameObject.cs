@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
 	public sealed class GameObject : Object
 	{
 		internal List<Component> components = new List<Component>();
@@ -163,17 +161,12 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+		public void SendMessage(string methodName, object value)
 		{
-			bool received = false;
 			foreach (Component c in components.ToArray()) {
 				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb != null && !mb.destroyed && Loop.Send(mb, methodName, value)) received = true;
+				if (mb != null && !mb.destroyed) Loop.Send(mb, methodName, value);
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		public Camera camera { get { return GetComponent<Camera>(); } }

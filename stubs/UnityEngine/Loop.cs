@@ -8,17 +8,9 @@ namespace UnityEngine
 {
 	internal static class Loop
 	{
-		internal class Invocation
-		{
-			internal MonoBehaviour owner;
-			internal string method;
-			internal float at, repeat;
-		}
-
 		internal static bool inFrame;
 		internal static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		internal static List<Action> loads = new List<Action>();
-		internal static List<Invocation> invokes = new List<Invocation>();
 		static Dictionary<Type, Dictionary<string, MethodInfo>> methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
 		internal static void Reset()
@@ -30,7 +22,6 @@ namespace UnityEngine
 			Object.SceneObjects.Clear();
 			destroys.Clear();
 			loads.Clear();
-			invokes.Clear();
 			Coroutine.all.Clear();
 			inFrame = false;
 		}
@@ -82,7 +73,7 @@ namespace UnityEngine
 			if (!mb.awoken || mb.dying) return;
 			bool active = !mb.destroyed && mb.go.inScene && mb.go.activeInHierarchy;
 			bool should = active && mb.isEnabled;
-			if (!active) Coroutine.Stop(mb, null);
+			if (!active) Coroutine.Stop(mb);
 			if (should == mb.live) return;
 			mb.live = should;
 			Call(mb, should ? "OnEnable" : "OnDisable");
@@ -135,17 +126,6 @@ namespace UnityEngine
 				if (mb.awoken && !mb.destroyed) Send(mb, name, arg);
 		}
 
-		static void RunInvokes()
-		{
-			foreach (Invocation i in invokes.ToArray()) {
-				if (!invokes.Contains(i)) continue;
-				if (!i.owner) { invokes.Remove(i); continue; }
-				if (Time.time < i.at || !i.owner.go.activeInHierarchy) continue;
-				if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
-				if (!Send(i.owner, i.method, null)) Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.method + " couldn't be called.");
-			}
-		}
-
 		static void EngineFrames(float dt)
 		{
 			foreach (GameObject g in Object.SceneObjects.ToArray())
@@ -165,7 +145,6 @@ namespace UnityEngine
 				ForLive("FixedUpdate");
 				try { Physics.Simulate(step); } catch (Exception e) { Debug.LogException(e); }
 				Time.inFixed = false;
-				Coroutine.Run(Coroutine.Fixed);
 			}
 			if (Time.fixedPending > Time.fixedDeltaTime) Time.fixedPending = 0f;
 		}
@@ -190,7 +169,6 @@ namespace UnityEngine
 				StartNew();
 				ForLive("Update");
 				Coroutine.Run(Coroutine.Normal);
-				RunInvokes();
 				EngineFrames(Time.deltaTime);
 				ForLive("LateUpdate");
 				GUI.BeginFrame();

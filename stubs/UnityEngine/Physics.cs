@@ -202,8 +202,8 @@ namespace UnityEngine
 		{
 			if (!self) return;
 			GameObject go = self.gameObject;
-			if (go) go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
-			if (body && body.gameObject != go) body.gameObject.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+			if (go) go.SendMessage(message, arg);
+			if (body && body.gameObject != go) body.gameObject.SendMessage(message, arg);
 		}
 
 		internal static void Simulate(float dt)

@@ -100,9 +100,7 @@ namespace UnityEngine
 
 	public class TrailRenderer : Renderer
 	{
-		public float time = 5f;
 		public float startWidth = 1f;
-		public float endWidth = 1f;
 	}
 
 	public class Material : Object
@@ -134,12 +132,6 @@ namespace UnityEngine
 		{
 			get { return GetColor("_Color"); }
 			set { SetColor("_Color", value); }
-		}
-
-		public Texture mainTexture
-		{
-			get { return textures != null && textures.TryGetValue("_MainTex", out Texture t) ? t : null; }
-			set { SetTexture("_MainTex", value); }
 		}
 
 		public Vector2 mainTextureScale
