@@ -1,4 +1,4 @@
-// Stand-in for Unity's MonoBehaviour (see README): lifecycle state, coroutines, Invoke.
+// Stand-in for Unity's MonoBehaviour (see README): lifecycle state and coroutines (the game calls no Invoke).
 using System.Collections;
 
 namespace UnityEngine
