@@ -10,7 +10,7 @@ public static class Program
 		"thiefGuildTutorial004", "thiefGuildTutorial005", "thiefGuildTutorialBo", "thiefGuildTutorialSlingshot",
 		"thiefGuildDefault", "thiefGuildDefaultNoMaster", "guildYard", "earthShipPost", "home",
 		"zephyrIsland", "zephyrIsland0", "zephyrIsland1", "zephyrIsland2", "eagleIsland", "eagleIsland0",
-		"pirateWarehouse", "aqualums", "aqualums0"
+		"pirateWarehouse", "aqualums", "aqualums0", "mines"
 	};
 
 	// What each scene holds: the title screen, the main menu's master manager; levels are empty here.

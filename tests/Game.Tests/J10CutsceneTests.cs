@@ -68,6 +68,44 @@ public class J10CutsceneTests : GameTest
 	}
 
 	[Fact]
+	public void JoshsBoLessonAnswerPlaysTheDungeonOpening()
+	{
+		Door door = null;
+		StartLevel("thiefGuild", guild => {
+			GameObject josh = Place("masterJosh", new Vector3(1, 0, 2), guild);
+			josh.tag = "Instructor";
+			josh.AddComponent<NPC>().npcName = "masterJosh";
+			GameObject trigger = Place("trigger", new Vector3(1, 1, 2), josh.transform);
+			trigger.tag = "NPC";
+			trigger.layer = Utils.ignoreRaycastLayerNumber;
+			trigger.AddComponent<BoxCollider>().isTrigger = true;
+			trigger.GetComponent<BoxCollider>().size = new Vector3(3, 2, 3);
+			GameObject doorway = Place("door_dungeonBo", new Vector3(10, 1, 10), guild);
+			Place("mesh", new Vector3(10, 1, 10), doorway.transform).AddComponent<MeshRenderer>();
+			doorway.AddComponent<BoxCollider>();
+			door = doorway.AddComponent<Door>();
+			Place("camera_dungeonBo", new Vector3(5, 2, 5), guild);
+		});
+		Frames(60);
+		Press("Fire1");
+		Assert.Contains(MasterManager.Get().globalLocalization.GetLine("masterJoshTutorialSelectLine"), EngineHost.GuiTexts);
+		Press("Fire1");
+		Assert.Contains(MasterManager.Get().globalLocalization.GetLine("tutorialBoGoLine"), EngineHost.GuiTexts);
+		Press("Fire1");
+		Assert.True(CutSceneManager.Get().IsPlaying());
+		Frames(90);
+		Assert.Null(GameObject.FindGameObjectWithTag("Instructor"));
+		Frames(3 * 60);
+		Assert.Equal(new Vector3(5, 2, 5), Utils.GetActiveCamera().transform.position);
+		Assert.True(door.IsOpened());
+		Frames(5 * 60);
+		Assert.False(CutSceneManager.Get().IsPlaying());
+		Assert.Equal("MainCamera", Utils.GetActiveCamera().tag);
+		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());
+		Assert.True(SaveData.story.ContainsKey("tutorialBoToDo") && SaveData.story.ContainsKey("scene015_dungeonBoOpeningSeen"));
+	}
+
+	[Fact]
 	public void Fire1ShowsTheSkipHelpThenSkipsToTheEndStep()
 	{
 		GameObject hero = StartLevel("thiefGuild", guild => {

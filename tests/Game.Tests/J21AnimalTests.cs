@@ -20,19 +20,19 @@ public class J21AnimalTests : GameTest
 	}
 
 	// The main menu, then a level (ground on the hero's side, spawn point, what fill adds) where the hero is spawned.
-	internal static GameObject StartLevel(Action<Transform> fill)
+	internal static GameObject StartLevel(Action<Transform> fill, string level = "home")
 	{
 		EngineHost.SceneLoading = s => {
 			Program.FillScene(s);
-			if (s != "home") return;
-			Transform root = Place("home", Vector3.zero, null).transform;
+			if (s != level) return;
+			Transform root = Place(level, Vector3.zero, null).transform;
 			Place("ground", new Vector3(0, -0.5f, -50), root).AddComponent<BoxCollider>().size = new Vector3(200, 1, 100);
 			Place("playerSpawn", new Vector3(0, 0, -1), root).tag = "PlayerSpawn";
 			fill(root);
 		};
 		Application.LoadLevel("titleMenu");
 		Frames(5);
-		StoryManager.Get().LoadLevel("home");
+		StoryManager.Get().LoadLevel(level);
 		Frames(120);
 		return GameObject.FindGameObjectWithTag("Player");
 	}

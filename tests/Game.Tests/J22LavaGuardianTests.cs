@@ -9,24 +9,23 @@ public class J22LavaGuardianTests : GameTest
 	static LavaGuardian guardian;
 	static GameObject platform;
 
-	// The mines as a level holds them: lava with the guardian in it, wave frames, the hero's frame and a platform that waits for the fall.
+	// The mines as their scene holds them: lava with the guardian in it, wave frames, the hero's frame and a platform that waits for the fall.
 	static GameObject StartMines()
 	{
-		GameObject hero = J21AnimalTests.StartLevel(home => {
-			Transform mines = Place("mines", Vector3.zero, null).transform;
+		GameObject hero = J21AnimalTests.StartLevel(mines => {
 			for (int i = 1; i <= 3; i++) Place("frame_wave" + i, new Vector3(i * 4 - 8, 0, 15), mines);
-			Place("frame_playerBoss", new Vector3(0, 0, -1), home);
-			Place("sleepingLava", new Vector3(0, 0, 12), home);
+			Place("frame_playerBoss", new Vector3(0, 0, -1), mines);
+			Place("sleepingLava", new Vector3(0, 0, 12), mines);
 			guardian = J21AnimalTests.Spawn("Prefabs/Bosses/lavaGuardian", new Vector3(0, 0, 12), Place("minesGenerated", Vector3.zero, null).transform).GetComponent<LavaGuardian>();
 			guardian.name = "lavaGuardian";
 			platform = Place("movingPlatform_lava", new Vector3(-10, 0, 0), Place("minesColliders", Vector3.zero, null).transform);
-			GameObject path = Place("platformPath", new Vector3(-10, 0, 0), home);
+			GameObject path = Place("platformPath", new Vector3(-10, 0, 0), mines);
 			path.tag = "Path";
 			Place("end", new Vector3(-10, 0, 10), path.transform);
 			platform.SetActive(false);
 			platform.AddComponent<MovingPlatform>().switches.Add(path);
 			platform.SetActive(true);
-		});
+		}, "mines");
 		return hero;
 	}
 
@@ -40,7 +39,7 @@ public class J22LavaGuardianTests : GameTest
 	public void TheGuardianRisesFightsWithLavaAndFallsAfterThreeFruits()
 	{
 		GameObject hero = StartMines();
-		CutSceneManager.Get().Play("scene050_lavaGuardianPresentation");
+		Assert.True(CutSceneManager.Get().IsPlaying() && SaveData.story.ContainsKey("scene050_lavaGuardianPresentationSeen"));
 		Until(() => GameManager.GetInGameState() == GameManager.InGameState.Play, 35 * 60);
 		Assert.Equal(LavaGuardian.State.Hide, guardian.GetState());
 		Assert.Equal("MainCamera", Utils.GetActiveCamera().tag);

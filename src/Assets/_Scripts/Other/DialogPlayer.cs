@@ -151,6 +151,9 @@ public class DialogPlayer : MonoBehaviour
 			} else if (words[i] == "LoadLevel" && i + 1 < words.Length) {
 				StoryManager.Get().LoadLevel(words[i + 1]);
 				i++;
+			} else if (words[i] == "Cutscene" && i + 1 < words.Length) {
+				StoryManager.Get().LaunchCutscene(words[i + 1]);
+				i++;
 			} else if (words[i] == "LoadLevelFrom" && i + 2 < words.Length) {
 				StoryManager.Get().LoadLevel(words[i + 1], words[i + 2]);
 				i += 2;

@@ -121,7 +121,7 @@ public class StoryManager : MonoBehaviour
 		}
 	}
 
-	void LaunchCutscene (string key)
+	public void LaunchCutscene (string key)
 	{
 		if (!SaveData.story.ContainsKey (key + "Seen")) {
 			Debug.Log ("Lauching " + key);
@@ -154,6 +154,8 @@ public class StoryManager : MonoBehaviour
 			LaunchCutscene ("scene010_eagleIslandPresentation");
 		} else if (level == "aqualums0") {
 			LaunchCutscene ("scene020_globalAqualumsContest");
+		} else if (level == "mines") {
+			LaunchCutscene ("scene050_lavaGuardianPresentation");
 		}
 	}
 
@@ -312,7 +314,8 @@ public class StoryManager : MonoBehaviour
 		if (sublevel != null) {
 			InitSequences (sublevel);
 
-		}
+		} else
+			InitSequences (levelName);
 		
 		yield return null;
 		
