@@ -90,6 +90,50 @@ public class J16PickupTests : GameTest
 	}
 
 	[Fact]
+	public void LinkBringsRenoToHisFrameAndAPickedMapShowsItsName()
+	{
+		EngineHost.SceneLoading = scene => {
+			Program.FillScene(scene);
+			if (scene != "zephyrIsland") return;
+			new GameObject("zephyrIslandGenerated");
+			GameObject level = new GameObject("zephyrIsland");
+			level.SetActive(false);
+			new GameObject("spawn") { tag = "PlayerSpawn" }.transform.parent = level.transform;
+			GameObject ground = new GameObject("ground");
+			ground.transform.parent = level.transform;
+			ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+			ground.transform.position = new Vector3(0, -0.5f, 0);
+			Place(level, "Prefabs/Items/captainKey", new Vector3(0, 0.5f, 2)).GetComponent<PickableItem>().nameItem = "link";
+			Place(level, "Prefabs/Items/captainKey", new Vector3(0, 0.5f, 5)).GetComponent<PickableItem>().nameItem = "map_aqualums";
+			foreach (string frame in new[] { "frame_reno", "frame_aeronef" }) {
+				GameObject f = new GameObject(frame);
+				f.transform.parent = level.transform;
+				f.transform.position = new Vector3(frame.Length - 10, 0, 9);
+			}
+			level.SetActive(true);
+		};
+		Application.LoadLevel("titleMenu");
+		Frames(2);
+		SaveData.Clear();
+		SaveData.story["scene005_heroSleepsSeen"] = "Seen";
+		StoryManager.Get().LoadLevel("zephyrIsland");
+		Frames(90);
+
+		WalkToDialog("My Link! I can read my missions and maps.");
+		Assert.Equal(1, SaveData.inventory["link"]);
+		Assert.Equal(GameObject.Find("zephyrIsland/frame_reno").transform.position, GameObject.Find("zephyrIslandGenerated/reno(Clone)").transform.position);
+		Assert.NotNull(GameObject.Find("zephyrIslandGenerated/aeronef(Clone)"));
+		WalkToDialog("The map of Aqualums.");
+		Assert.Contains("Map of Aqualums", EngineHost.GuiTexts);
+		MainCharacterControl hero = GameObject.FindGameObjectWithTag("Player").GetComponent<MainCharacterControl>();
+		EngineHost.SetAxis("Vertical", 1);
+		for (int i = 0; i < 120 && hero.action != Action.Speak; i++) Frames(1);
+		EngineHost.SetAxis("Vertical", 0);
+		Press("Fire1");
+		Assert.Contains("Hi! Get on the airship, we are off to Eagle Island.", EngineHost.GuiTexts);
+	}
+
+	[Fact]
 	public void KeyedChestOpensOnlyOnceItsKeyIsFoundAndDropsItsLoot()
 	{
 		EngineHost.SceneLoading = scene => {
