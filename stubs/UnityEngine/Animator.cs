@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals; `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone from its rest place by (x,y,z) inside the window.
+// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals (each frame after its state, an IK pass: the goals start from the object's place, then OnAnimatorIK(0)); `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone from its rest place by (x,y,z) inside the window.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -100,6 +100,14 @@ namespace UnityEngine
 		}
 
 		internal override void EngineFrame(float deltaTime)
+		{
+			Animate(deltaTime);
+			Values().ik.Clear();
+			foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
+				if (mb.live && mb.started) Loop.Send(mb, "OnAnimatorIK", 0);
+		}
+
+		void Animate(float deltaTime)
 		{
 			if (string.IsNullOrEmpty(states)) return;
 			string[] w = Find(null);

@@ -232,4 +232,19 @@ public class J24EffectsTests : GameTest
 		Assert.InRange(lasting.renderer.material.GetColor("_TintColor").a, 0.35f, 0.4f);
 		Assert.Equal(0.375f, temporary.renderer.material.GetColor("_TintColor").a, 3);
 	}
+
+	// Each frame the IK pass starts from the pose and lowers the feet by 0.5, then LateUpdate lowers them by 0.5 more.
+	[Fact]
+	public void IKPassLowersTheFeetFromTheAnimatedPoseEachFrame()
+	{
+		GameObject hero = Make("hero", new Vector3(2, 3, 4));
+		Animator anim = hero.AddComponent<Animator>();
+		hero.AddComponent<IKCorrect>();
+		Frames(2);
+		Near(new Vector3(2, 2, 4), anim.GetIKPosition(AvatarIKGoal.LeftFoot));
+		hero.transform.position = new Vector3(2, 5, 4);
+		Frames(30);
+		Near(new Vector3(2, 4, 4), anim.GetIKPosition(AvatarIKGoal.LeftFoot));
+		Near(new Vector3(2, 4, 4), anim.GetIKPosition(AvatarIKGoal.RightFoot));
+	}
 }
