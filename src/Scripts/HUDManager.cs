@@ -710,6 +710,7 @@ public class HUDManager : MonoBehaviour
 				{
 					SaveData.menu.linkCurrentMenu = MenuSaveData.Menu.Main;
 					padId = 3;
+					padIdMax = 6;
 				}
 			}
 			
@@ -755,6 +756,7 @@ public class HUDManager : MonoBehaviour
 				{
 					SaveData.menu.linkCurrentMenu = MenuSaveData.Menu.Main;
 					padId = 4;
+					padIdMax = 6;
 				}
 			}
 			
@@ -800,6 +802,7 @@ public class HUDManager : MonoBehaviour
 				{
 					SaveData.menu.linkCurrentMenu = MenuSaveData.Menu.Main;
 					padId = 5;
+					padIdMax = 6;
 				}
 			}
 			

@@ -34,7 +34,7 @@ public class J12HeroFightTests : GameTest
 	{
 		MainCharacterControl hero = J11HeroMoveTests.SpawnHero();
 		J11HeroMoveTests.Box("target", new Vector3(0, 1, 15), new Vector3(20, 20, 1));
-		foreach (ItemName item in new[] { ItemName.Arrow, ItemName.Stones, ItemName.Bomb, ItemName.RegenFruit, ItemName.MagneticArrow }) {
+		foreach (ItemName item in new[] { ItemName.Arrow, ItemName.Bomb, ItemName.RegenFruit, ItemName.MagneticArrow }) {
 			SaveData.hero.EnableItem(item);
 			SaveData.hero.items[(int)item].ammo = 5;
 			SaveData.controls.secondary = item;
@@ -48,9 +48,24 @@ public class J12HeroFightTests : GameTest
 			Assert.Equal(4, SaveData.hero.items[(int)item].ammo);
 			Assert.Equal(before + 1, projectiles.Length);
 		}
+		// The sling, picked on the wheel, throws stones without ammo: one breaks a crate.
+		GameObject crate = J11HeroMoveTests.Box("crate", new Vector3(0, 1, 8), new Vector3(2, 2, 1), "Breakable");
+		crate.AddComponent<Breakable>();
+		SaveData.hero.EnableItem(ItemName.Sling);
+		Press("Weapon Menu");
+		EngineHost.SetMousePosition(new Vector3(640, 460, 0));
+		Press("Fire1");
+		Assert.Equal(ItemName.Stones, SaveData.controls.secondary);
+		Frames(10);
+		EngineHost.Press("Fire2");
+		Frames(60);
+		Press("Fire1");
+		EngineHost.Release("Fire2");
+		Frames(30);
+		Assert.False(crate);
 		Projectile stone = System.Array.Find(Object.FindObjectsOfType<Projectile>(), p => p.type == Projectile.ProjectileType.Stone);
 		Assert.Equal(20f, stone.v0.magnitude, 1);
-		Assert.Equal(30f, stone.range);
+		Assert.Equal(10f, stone.range);
 		Assert.Equal(MainCharacterControl.State.Run, hero.GetState());
 	}
 

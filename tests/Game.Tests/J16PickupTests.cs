@@ -63,10 +63,10 @@ public class J16PickupTests : GameTest
 		Frames(2);
 		StoryManager.Get().LoadLevel("eagleIsland");
 		Frames(90);
-		int ammo = SaveData.hero.items[2].ammo, money = SaveData.hero.money;
+		int money = SaveData.hero.money;
 
 		WalkToDialog("Arrows.");
-		Assert.Equal(ammo + 5, SaveData.hero.items[2].ammo);
+		Assert.Equal(5, SaveData.hero.items[2].ammo);
 		Transform taken = GameObject.Find("dynamic/takenItem(Clone)/takenMesh").transform;
 		Assert.NotNull(taken.GetComponent<MeshRenderer>());
 		Assert.Null(taken.GetComponentInChildren<Collider>());
@@ -85,7 +85,7 @@ public class J16PickupTests : GameTest
 		Assert.Empty(Object.FindObjectsOfType<CollectibleItem>());
 		EngineHost.SetAxis("Vertical", 1);
 		Frames(120);
-		Assert.Equal(ammo + 5, SaveData.hero.items[2].ammo);
+		Assert.Equal(5, SaveData.hero.items[2].ammo);
 		Assert.Equal(money + 105, SaveData.hero.money);
 	}
 

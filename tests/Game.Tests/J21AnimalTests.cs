@@ -140,7 +140,7 @@ public class J21AnimalTests : GameTest
 			fruit.GetComponent<Projectile>().range = 30;
 			fruit.GetComponent<Projectile>().origin = hero;
 			Frames(40);
-			Assert.Equal(money + 10 * shot, SaveData.hero.money);
+			Assert.Equal(money + 10, SaveData.hero.money);
 			Assert.Equal(1, SaveData.animals["turtle"]);
 			Assert.Equal("cured", SaveData.items["home/wildTurtle"]);
 			Assert.False(turtle.GetComponent<IllAnimal>().isIll);

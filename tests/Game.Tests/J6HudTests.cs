@@ -52,6 +52,9 @@ public class J6HudTests : HudLevelTest
 		SaveData.inventory["link"] = 1;
 		SaveData.story["animals"] = "";
 		SaveData.animals["turtle"] = 1;
+		SaveData.story["flowers"] = "";
+		SaveData.story["paintings"] = "";
+		SaveData.paintings["guildPainting"] = "collected";
 		SaveData.hero.EnableMission("thePirateWarehouse");
 		Press("Inventory");
 		Assert.Equal(GameManager.InGameState.LinkMenu, GameManager.GetInGameState());
@@ -73,6 +76,14 @@ public class J6HudTests : HudLevelTest
 		Press("Fire1");
 		Frames(1);
 		Assert.Contains("Turtle", EngineHost.GuiTexts);
+		Press("Fire2");
+		Axis("Horizontal", 1f);
+		Axis("Horizontal", 1f);
+		Press("Fire1");
+		Assert.Equal(MenuSaveData.Menu.Paintings, SaveData.menu.linkCurrentMenu);
+		Press("Fire2");
+		Press("Fire1");
+		Assert.Equal(MenuSaveData.Menu.Paintings, SaveData.menu.linkCurrentMenu);
 		Press("Fire2");
 		Press("Fire2");
 		Assert.Equal(GameManager.InGameState.Play, GameManager.GetInGameState());

@@ -189,7 +189,7 @@ public class Projectile : MonoBehaviour
 
 
           GameObject illAnimal = Utils.GetSpecificUpperTaggedObject(hit.collider.gameObject, "Animal");
-          if (illAnimal != null)
+          if (illAnimal != null && illAnimal.GetComponent<IllAnimal>().isIll)
           {
             illAnimal.GetComponent<IllAnimal>().SetCured();
 
