@@ -26,19 +26,24 @@ public class J16PickupTests : GameTest
 		return g;
 	}
 
-	static void Level(string scene)
+	// A level's root, inactive until filled, with a spawn point and ground.
+	static GameObject LevelRoot(string name)
 	{
-		Program.FillScene(scene);
-		if (scene != "eagleIsland") return;
-		GameObject level = new GameObject("eagleIsland");
+		GameObject level = new GameObject(name);
 		level.SetActive(false);
-		GameObject spawn = new GameObject("spawn");
-		spawn.tag = "PlayerSpawn";
-		spawn.transform.parent = level.transform;
+		new GameObject("spawn") { tag = "PlayerSpawn" }.transform.parent = level.transform;
 		GameObject ground = new GameObject("ground");
 		ground.transform.parent = level.transform;
 		ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
 		ground.transform.position = new Vector3(0, -0.5f, 0);
+		return level;
+	}
+
+	static void Level(string scene)
+	{
+		Program.FillScene(scene);
+		if (scene != "eagleIsland") return;
+		GameObject level = LevelRoot("eagleIsland");
 		Place(level, "Prefabs/Items/arrows", new Vector3(0, 0.2f, 2));
 		Collectible(level, "blueFlower", CollectibleItem.CollectibleType.Flower, 5, new Vector3(0, 0.5f, 4));
 		Collectible(level, "guildPainting", CollectibleItem.CollectibleType.Painting, 100, new Vector3(0, 0.5f, 6));
@@ -96,13 +101,7 @@ public class J16PickupTests : GameTest
 			Program.FillScene(scene);
 			if (scene != "zephyrIsland") return;
 			new GameObject("zephyrIslandGenerated");
-			GameObject level = new GameObject("zephyrIsland");
-			level.SetActive(false);
-			new GameObject("spawn") { tag = "PlayerSpawn" }.transform.parent = level.transform;
-			GameObject ground = new GameObject("ground");
-			ground.transform.parent = level.transform;
-			ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
-			ground.transform.position = new Vector3(0, -0.5f, 0);
+			GameObject level = LevelRoot("zephyrIsland");
 			Place(level, "Prefabs/Items/captainKey", new Vector3(0, 0.5f, 2)).GetComponent<PickableItem>().nameItem = "link";
 			Place(level, "Prefabs/Items/captainKey", new Vector3(0, 0.5f, 5)).GetComponent<PickableItem>().nameItem = "map_aqualums";
 			foreach (string frame in new[] { "frame_reno", "frame_aeronef" }) {
@@ -139,13 +138,7 @@ public class J16PickupTests : GameTest
 		EngineHost.SceneLoading = scene => {
 			Program.FillScene(scene);
 			if (scene != "eagleIsland") return;
-			GameObject level = new GameObject("eagleIsland");
-			level.SetActive(false);
-			new GameObject("spawn") { tag = "PlayerSpawn" }.transform.parent = level.transform;
-			GameObject ground = new GameObject("ground");
-			ground.transform.parent = level.transform;
-			ground.AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
-			ground.transform.position = new Vector3(0, -0.5f, 0);
+			GameObject level = LevelRoot("eagleIsland");
 			Place(level, "Prefabs/Items/captainKey", new Vector3(0, 0.5f, -3)).GetComponent<PickableItem>().nameItem = "robotKey";
 			GameObject chest = new GameObject("chest");
 			chest.transform.parent = level.transform;
