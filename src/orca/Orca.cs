@@ -187,7 +187,7 @@ public class Orca : MonoBehaviour {
 			if((player!=null)
 			   &&(Vector3.Distance(player.transform.position,transform.position)<jumps[jumpNb].timeWarpDistance)
 			   &&(anim[jumps[jumpNb].animName].normalizedTime<0.85)
-			   &&(transform.position.y > 0)){
+			   &&(transform.position.y > ySurface)){
 				GameManager.Get().SetTimeScaleGoal(jumps[jumpNb].timeWarpPower);
 			}
 			else{

@@ -67,6 +67,8 @@ public class Sheep : MonoBehaviour {
 		else
 			currentPath = p;
 		currentPathPoint = 1;
+		// no step taken yet on this path: the first move is never counted as stuck
+		lastPos = Vector3.one*float.PositiveInfinity;
 		
 	}
 	// issues the start of path search

@@ -58,4 +58,24 @@ public class J13HeroActionTests : GameTest
 		Assert.True(MasterManager.GetDialogPlayer().IsPlaying());
 		Assert.Equal(GameManager.InGameState.Dialog, GameManager.GetInGameState());
 	}
+
+	// An energy source left without a key in the inspector (an empty string) switches on and off, taking nothing.
+	[Fact]
+	public void Fire1SwitchesAnEnergySourceWithoutKeyOnAndOff()
+	{
+		J11HeroMoveTests.SpawnHero();
+		GameObject es = J11HeroMoveTests.Box("energySource", Vector3.zero, new Vector3(2, 2, 2), "EnergySource", true);
+		GameObject capsule = new GameObject("capsule");
+		capsule.transform.parent = es.transform;
+		capsule.AddComponent<SkinnedMeshRenderer>();
+		capsule.AddComponent<ParticleSystem>();
+		EnergySource source = es.AddComponent<EnergySource>();
+		source.inventoryKey = "";
+		Frames(3);
+		Press("Fire1");
+		Assert.True(source.isOn);
+		Press("Fire1");
+		Assert.False(source.isOn);
+		Assert.False(SaveData.inventory.ContainsKey(""));
+	}
 }

@@ -186,4 +186,17 @@ public class J21AnimalTests : GameTest
 		Assert.True(boat.transform.position.x - slow > 20f);
 		Assert.Equal(12f, boat.transform.Find("wakeParticles").particleSystem.emissionRate);
 	}
+
+	// A sheep grazing where its last step was counted (its level's origin), far from the hero: the first path it picks is walked, not dropped as stuck.
+	[Fact]
+	public void AGrazingSheepWalksTheFirstPathItPicks()
+	{
+		GameObject hero = StartLevel(home => Place("field", new Vector3(0, -0.5f, 0), home).AddComponent<BoxCollider>().size = new Vector3(100, 1, 100));
+		hero.GetComponent<MainCharacterControl>().SetPosition(new Vector3(0, 0, -60));
+		GameObject sheep = Spawn("Prefabs/Animals/sheep", Vector3.zero, GameObject.Find("home").transform);
+		for (int i = 0; i < 6000 && sheep.transform.position == Vector3.zero; i++)
+			Frames(1);
+		Frames(40);
+		Assert.True(Flat(sheep.transform.position, Vector3.zero) > 1.5f);
+	}
 }

@@ -55,4 +55,18 @@ public class J23LevelEditorTests : GameTest
 		Transform t = GameObject.Find("islandGenerated").transform.Find("treeroot(Clone)0");
 		Assert.True(Quaternion.Euler(10, 30, 0) == t.rotation);
 	}
+
+	[Fact]
+	public void LevelIsGeneratedWhenLoadedObjectsShareAName()
+	{
+		Resources.Load("Prefabs/Effects/Particles/z");
+		((GameObject)Resources.Load("Prefabs/Effects/Particles/bubbles")).name = "z";
+		GameObject level = new GameObject("island");
+		Child("ppZ_001", level.transform);
+		new GameObject("levelEditor").AddComponent<LevelEditorManager>().levelFbx = level.transform;
+		Frames(1);
+
+		Assert.NotNull(GameObject.Find("islandGenerated").transform.Find("z(Clone)0"));
+		Assert.Null(GameObject.Find("island/ppZ_001"));
+	}
 }

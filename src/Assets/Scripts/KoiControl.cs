@@ -55,7 +55,7 @@ public class KoiControl : MonoBehaviour
 		
 		float rand = Random.Range(0.0f, 1.0f);
 
-		if (Input.GetButton("Fire1") || rand < Time.deltaTime / chanceJump)
+		if ((Debug.isDebugBuild && Input.GetButton("Fire1")) || rand < Time.deltaTime / chanceJump)
 		{
 			if (!anim.IsPlaying("koi_001_jump_1_80"))
 			{

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class WindCurlGenerator : MonoBehaviour 
 {
@@ -8,6 +9,7 @@ public class WindCurlGenerator : MonoBehaviour
     public float radiusZ = 0.0f;
     public float period = 10.0f;
     public int maxCurls = 20;
+    List<GameObject> curls = new List<GameObject>();
 
     void Start () {
         this.radiusX = transform.localScale.x;
@@ -18,8 +20,9 @@ public class WindCurlGenerator : MonoBehaviour
 	void Update () 
     {
         float p = Random.Range(0.0f, 1.0f);
+        curls.RemoveAll(c => !c);
 
-        if(p<Time.deltaTime/this.period && transform.childCount<this.maxCurls) 
+        if(p<Time.deltaTime/this.period && curls.Count<this.maxCurls) 
         {
             Vector3 refPoint = new Vector3(Random.Range(-this.radiusX, this.radiusX), Random.Range(-this.radiusY, this.radiusY),Random.Range(-this.radiusZ, this.radiusZ));
             Quaternion orientation = Quaternion.Euler(0.0f,Random.Range(-20f,20f),0.0f);
@@ -27,6 +30,7 @@ public class WindCurlGenerator : MonoBehaviour
             GameObject wc = (GameObject) Object.Instantiate(this.windCurl,transform.position+refPoint,transform.rotation*orientation);
             wc.GetComponentInChildren <Animation> ().Play(name);
             wc.transform.parent = Utils.GetDynamicTransform();
+            curls.Add(wc);
         }
 	}
 }

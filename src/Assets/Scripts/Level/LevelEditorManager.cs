@@ -27,7 +27,7 @@ public class LevelEditorManager : MonoBehaviour {
 		GameObject[] prefabs = (GameObject[])Resources.FindObjectsOfTypeAll(typeof(GameObject));
 
 		foreach(GameObject g in prefabs)
-			prefabList.Add(g.name, g);
+			prefabList[g.name] = g;
 	}
 
 	// Gameobject for t, search for exact match, then prefab typeroot, otherwise null

@@ -16,17 +16,17 @@ public class EnergySource : MonoBehaviour
 
     public bool IsSwitchable()
     {
-        return inventoryKey == null || isOn || SaveData.inventory.ContainsKey(inventoryKey);
+        return string.IsNullOrEmpty(inventoryKey) || isOn || SaveData.inventory.ContainsKey(inventoryKey);
     }
 
     public bool IsTakable()
     {
-        return inventoryKey != null && isOn;
+        return !string.IsNullOrEmpty(inventoryKey) && isOn;
     }
 
     public virtual void Switch()
     {
-        if (inventoryKey == null)
+        if (string.IsNullOrEmpty(inventoryKey))
         {
             isOn = !isOn;
             UpdateCapsuleVisibility();

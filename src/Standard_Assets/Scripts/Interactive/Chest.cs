@@ -48,7 +48,7 @@ public class Chest : MonoBehaviour {
 	
 		char[] delimiterChars = {'_', '.'};
 		string[] words = loot.Split(delimiterChars);
-		Debug.Log("Open "+words);
+		Debug.Log("Open "+string.Join(" ", words));
 		
 		GameObject go = null;
 		if(words[0] == "magnetite") {

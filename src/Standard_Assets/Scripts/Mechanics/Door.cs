@@ -27,7 +27,7 @@ public class Door : Mechanics {
 	}
 
 	void Update () {
-		if(!useAnim && mesh.transform.position != pos1) {
+		if(!useAnim && mesh != null && mesh.transform.position != pos1) {
 			mesh.transform.position = Vector3.Lerp(mesh.transform.position, pos1, 0.05f);
 		}
 	}

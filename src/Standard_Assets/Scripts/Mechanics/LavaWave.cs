@@ -52,6 +52,10 @@ public class LavaWave : MonoBehaviour {
 		material.SetVector("_Offset", offset);
 	}
 
+	void OnDestroy() {
+		Destroy(material);
+	}
+
 	void OnTriggerEnter(Collider c) {
 		if(c.name != "heroCollider" || !damage)
 			return;

@@ -57,7 +57,7 @@ public class CollectibleItem : MonoBehaviour {
 			
 			SaveData.hero.money += money;
 			
-			NotificationManager.Get().AddNotif(MasterManager.Get().globalLocalization.GetLine("money") + (money>0?" +":" ")  +money.ToString("#"));
+			NotificationManager.Get().AddNotif(MasterManager.Get().globalLocalization.GetLine("money") + (money>0?" +":" ")  +money.ToString());
 
 		}
 	}
