@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals (each frame after its state, an IK pass: the goals start from the object's place, then OnAnimatorIK(0)); `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone from its rest place by (x,y,z) inside the window.
+// Stand-in for Unity's Animator (see README): keeps parameters, the state last played and IK goals (each frame after its state, an IK pass: the goals start from the object's place and weight 0, then OnAnimatorIK(0); IK setters outside it log an error and do nothing, as in Unity); `states` = "name Param=value length [time:Method] [from-to:Curve[=value]] [from-to:@bone=(x,y,z)] [loop]; ..." plays the first state whose parameter holds, sends its events, sets its curves (1 or value inside the window, else 0) and moves a bone from its rest place by (x,y,z) inside the window.
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -25,6 +25,7 @@ namespace UnityEngine
 			public Animator owner;
 			public Dictionary<string, float> values = new Dictionary<string, float>();
 			public Dictionary<AvatarIKGoal, Vector3> ik = new Dictionary<AvatarIKGoal, Vector3>();
+			public Dictionary<AvatarIKGoal, float> weights = new Dictionary<AvatarIKGoal, float>();
 			public HashSet<string> triggers = new HashSet<string>();
 			public Dictionary<Transform, Vector3> rest = new Dictionary<Transform, Vector3>();
 		}
@@ -35,6 +36,7 @@ namespace UnityEngine
 		public string states;
 		string playing;
 		float played;
+		bool inIK;
 		public bool stabilizeFeet;
 		public Avatar avatar;
 		public float feetPivotActive;
@@ -103,8 +105,11 @@ namespace UnityEngine
 		{
 			Animate(deltaTime);
 			Values().ik.Clear();
+			Values().weights.Clear();
+			inIK = true;
 			foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>())
 				if (mb.live && mb.started) Loop.Send(mb, "OnAnimatorIK", 0);
+			inIK = false;
 		}
 
 		void Animate(float deltaTime)
@@ -154,8 +159,20 @@ namespace UnityEngine
 			return Values().ik.TryGetValue(goal, out p) ? p : transform.position;
 		}
 
-		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { Values().ik[goal] = goalPosition; }
+		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { if (InIKPass()) Values().ik[goal] = goalPosition; }
 
-		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
+		public float GetIKPositionWeight(AvatarIKGoal goal)
+		{
+			float w;
+			return Values().weights.TryGetValue(goal, out w) ? w : 0f;
+		}
+
+		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { if (InIKPass()) Values().weights[goal] = value; }
+
+		bool InIKPass()
+		{
+			if (!inIK) Debug.LogError("Setting and getting Body Position/Rotation, IK Goals, Lookat and BodyPosition/Rotation is only possible during the OnAnimatorIK callback.");
+			return inIK;
+		}
 	}
 }

@@ -3,13 +3,14 @@ using Xunit;
 
 public class J11HeroMoveTests : GameTest
 {
-	// A level as StoryManager fills it: the master manager loads it, places the main camera and the hero on a floor at the spawn point.
-	internal static MainCharacterControl SpawnHero()
+	// A level as StoryManager fills it: the master manager loads it, places the main camera and the hero on a floor at the spawn point (extra adds to the level).
+	internal static MainCharacterControl SpawnHero(System.Action extra = null)
 	{
 		EngineHost.SceneLoading = scene => {
 			if (scene != "thiefGuild") return;
 			Box("floor", new Vector3(0, -0.5f, 0), new Vector3(100, 1, 100));
 			new GameObject("spawn").tag = "PlayerSpawn";
+			if (extra != null) extra();
 		};
 		Application.LoadLevel("thiefGuild");
 		Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/masterManager"));
@@ -106,6 +107,52 @@ public class J11HeroMoveTests : GameTest
 		Frames(20);
 		Assert.Equal(MainCharacterControl.State.Landing, hero.GetState());
 		Assert.Equal(0f, hero.transform.position.y, 1);
+	}
+
+	// The camera pressed close behind the hero by a wall: the hero (here the bo on his back) fades out as the camera's proximity falls.
+	[Fact]
+	public void HeroFadesAllTheWayWhenTheCameraComesClose()
+	{
+		MainCharacterControl hero = SpawnHero();
+		Box("backWall", new Vector3(0, 1, -1.1f), new Vector3(10, 10, 1));
+		Frames(60);
+		Assert.Contains(hero.GetComponentsInChildren<MeshRenderer>(), mr => mr.name == "backBoRoot(Clone)" && mr.material.color.a < 0.1f);
+	}
+
+	// Block pressed while climbing, in a frame without a physics step, still drops the hero from the wall,
+	// back to the first free place: a beam just behind that place stays behind him.
+	[Fact]
+	public void BlockDropsTheHeroFromTheWallToAFreePlaceEvenInAFrameWithoutPhysicsStep()
+	{
+		MainCharacterControl hero = SpawnHero();
+		Box("wall", new Vector3(0, 30, 3), new Vector3(10, 60, 1), "Climbable");
+		EngineHost.SetAxis("Vertical", 1f);
+		Frames(20);
+		EngineHost.Press("Jump");
+		Frames(10);
+		EngineHost.Release("Jump");
+		Frames(60);
+		EngineHost.SetAxis("Vertical", 0f);
+		Frames(10);
+		Assert.Equal(MainCharacterControl.State.Climb, hero.GetState());
+		Box("beam", new Vector3(0, 6, hero.transform.position.z - 0.85f), new Vector3(10, 5, 1));
+		Time.fixedDeltaTime = 1f;
+		Press("Block");
+		Time.fixedDeltaTime = 0.02f;
+		Frames(40);
+		Assert.NotEqual(MainCharacterControl.State.Climb, hero.GetState());
+		Assert.True(hero.transform.position.z > 2f);
+	}
+
+	// A spawn point beside a ledge, the hero's sphere just grazing the ledge's edge: he still appears there.
+	[Fact]
+	public void HeroSpawnedBesideALedgeAppearsThere()
+	{
+		MainCharacterControl hero = SpawnHero(() => {
+			Box("ledge", new Vector3(0, 0.5f, 0), new Vector3(20, 1, 20));
+			GameObject.Find("spawn").transform.position = new Vector3(10.3f, 1, 0);
+		});
+		Assert.Equal(10.3f, hero.transform.position.x, 1);
 	}
 
 	[Fact]

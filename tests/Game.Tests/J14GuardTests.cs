@@ -137,7 +137,7 @@ public class J14GuardTests : GameTest
 	}
 
 	[Fact]
-	public void GuardsWonderAtAStoneSleepAtTheFluteAndWake()
+	public void GuardsWonderAtAStoneSleepAtTheFluteAndStayAsleepWhenKeptCalm()
 	{
 		StartLevel(new Vector3(0, 0, 0));
 		Ia guard = Guard(new Vector3(60, 0, 60), null), sleeper = Guard(new Vector3(64, 0, 60), null);
@@ -155,7 +155,40 @@ public class J14GuardTests : GameTest
 		Assert.Equal(Ia.State.Sleep, listener.GetState());
 		listener.keepCalm = true;
 		Frames(2);
-		Assert.Equal(Ia.State.Normal, listener.GetState());
+		Assert.Equal(Ia.State.Sleep, listener.GetState());
+	}
+
+	// No cimetar is ever made for a guard: one that prefers it fights with its fists.
+	[Fact]
+	public void GuardPreferringTheCimetarFightsBareHanded()
+	{
+		MainCharacterControl hero = StartLevel(new Vector3(20, 0, 21.8f));
+		Ia guard = Guard(new Vector3(20, 0, 20), null);
+		guard.ammo = 0;
+		guard.meleePref = Ia.WeaponType.Cimetar;
+		Frames(600);
+		Assert.True(hero.GetLife() < SaveData.hero.lifeMax);
+	}
+
+	// A robot's laser on its left arm: what it shoots are laser bolts, with no arrow beside them.
+	[Fact]
+	public void RobotGuardShootsLaserBoltsOnly()
+	{
+		MainCharacterControl hero = StartLevel(new Vector3(28, 0, 12));
+		Ia guard = Guard(new Vector3(20, 0, 20), Path(new Vector3(20, 0, 20), new Vector3(24, 0, 20), new Vector3(24, 0, 24)));
+		guard.rangePref = Ia.WeaponType.RobotLaser;
+		Animator anim = guard.GetComponentInChildren<Animator>();
+		anim.states = anim.states.Replace("0.5-0.6:AttackHitR", "0.5-0.6:AttackHitL");
+		Transform arm = new GameObject("arm_l").transform;
+		arm.parent = anim.transform;
+		arm.localPosition = new Vector3(-0.5f, 1.2f, 0);
+		Frames(120);
+		EngineHost.SetAxis("Horizontal", 1f);
+		Frames(60);
+		EngineHost.SetAxis("Horizontal", 0f);
+		Frames(240);
+		Assert.True(hero.GetLife() < SaveData.hero.lifeMax);
+		Assert.DoesNotContain(Object.FindObjectsOfType<Projectile>(), p => p.name.StartsWith("arrowRoot"));
 	}
 
 	[Fact]

@@ -233,7 +233,7 @@ public class J24EffectsTests : GameTest
 		Assert.Equal(0.375f, temporary.renderer.material.GetColor("_TintColor").a, 3);
 	}
 
-	// Each frame the IK pass starts from the pose and lowers the feet by 0.5, then LateUpdate lowers them by 0.5 more.
+	// Each frame the IK pass starts from the pose and lowers the feet by 0.5 with full weight (IK goals and weights are set only inside the IK pass).
 	[Fact]
 	public void IKPassLowersTheFeetFromTheAnimatedPoseEachFrame()
 	{
@@ -241,10 +241,12 @@ public class J24EffectsTests : GameTest
 		Animator anim = hero.AddComponent<Animator>();
 		hero.AddComponent<IKCorrect>();
 		Frames(2);
-		Near(new Vector3(2, 2, 4), anim.GetIKPosition(AvatarIKGoal.LeftFoot));
+		Near(new Vector3(2, 2.5f, 4), anim.GetIKPosition(AvatarIKGoal.LeftFoot));
 		hero.transform.position = new Vector3(2, 5, 4);
 		Frames(30);
-		Near(new Vector3(2, 4, 4), anim.GetIKPosition(AvatarIKGoal.LeftFoot));
-		Near(new Vector3(2, 4, 4), anim.GetIKPosition(AvatarIKGoal.RightFoot));
+		Near(new Vector3(2, 4.5f, 4), anim.GetIKPosition(AvatarIKGoal.LeftFoot));
+		Near(new Vector3(2, 4.5f, 4), anim.GetIKPosition(AvatarIKGoal.RightFoot));
+		Assert.Equal(1f, anim.GetIKPositionWeight(AvatarIKGoal.LeftFoot));
+		Assert.Equal(1f, anim.GetIKPositionWeight(AvatarIKGoal.RightFoot));
 	}
 }

@@ -24,15 +24,10 @@ public class IKCorrect : MonoBehaviour {
         Vector3 down = Vector3.down;
         anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftPosition + down * 0.5f);
         anim.SetIKPosition(AvatarIKGoal.RightFoot, rightPosition + down * 0.5f);
+        anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1);
+        anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);
     }
 
 	void LateUpdate () {
-        Vector3 leftPosition = anim.GetIKPosition(AvatarIKGoal.LeftFoot);
-        Vector3 rightPosition = anim.GetIKPosition(AvatarIKGoal.RightFoot);
-        Vector3 down = Vector3.down;
-        anim.SetIKPosition(AvatarIKGoal.LeftFoot, leftPosition + down * 0.5f);
-        anim.SetIKPosition(AvatarIKGoal.RightFoot, rightPosition + down * 0.5f);
-        anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1);
-        anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);
     }
 }

@@ -37,14 +37,14 @@ public class PathFindingManager : MonoBehaviour {
 	public void LoadLevelGraph(string name) {
 		Debug.Log("Loading NavGraph " + name + "Graph");
 
-		float t = Time.time;
+		float t = Time.realtimeSinceStartup;
 		if(graphs.ContainsKey(name+"Graph")) {
 			AstarPath.active.astarData.DeserializeGraphs(graphs[name+"Graph"].bytes);
 		}
 		else {
 			Debug.Log("No GRAPH!!!");
 		}
-		Debug.Log("Graphs loaded in "+(Time.time-t).ToString("f3") + " s ");
+		Debug.Log("Graphs loaded in "+(Time.realtimeSinceStartup-t).ToString("f3") + " s ");
 	}
 
 	private void

@@ -110,9 +110,7 @@ public class Weapon : MonoBehaviour
             attackHit = animator.GetFloat(attackHitName);
             if (lastAttackHit <= 0.0f && attackHit > 0.0f)
             {
-                GameObject projectile = Utils.Instantiate(Resources.Load<GameObject>("Prefabs/Items/arrowRoot"));
-                if( projectileType == ProjectileType.Laser )
-                  projectile = Utils.Instantiate(Resources.Load<GameObject>("Prefabs/Items/laserProjectile"));
+                GameObject projectile = Utils.Instantiate(Resources.Load<GameObject>(projectileType == ProjectileType.Laser ? "Prefabs/Items/laserProjectile" : "Prefabs/Items/arrowRoot"));
 
                 projectile.transform.position = origin;
 

@@ -193,6 +193,7 @@ public class MainCharacterControl : MonoBehaviour {
 	private bool fire3DownDuringPlay = false;
 	private bool jumpDownDuringPlay = false;
 	private bool jumpDown = false;
+	private bool blockDown = false;
 	private ItemName selectedItem = ItemName.None;
 	private bool isOnExit = false;
 	private float weaponDistance = 0f;
@@ -1493,7 +1494,7 @@ public class MainCharacterControl : MonoBehaviour {
 		lineRenderer.SetColors(Color.magenta, Color.blue);
 		lineRenderer.SetVertexCount(2);
         lineRenderer.SetWidth(.2f,.2f);	
-		lineRenderer.material.mainTextureScale = new Vector2((rightHandTransform.position - climbObjectivePoint + eyePosition).magnitude, 1f);
+		lineRenderer.material.mainTextureScale = new Vector2((rightHandTransform.position - climbObjectivePoint - eyePosition).magnitude, 1f);
 		if(Camera.main != (Camera) null) {
 			Camera.main.GetComponent<MouseCameraControl>().SetFov(85f, 0.1f);
 		} else Debug.LogError("Camera.main null? dans maincharacter.cs");
@@ -1516,7 +1517,7 @@ public class MainCharacterControl : MonoBehaviour {
 		Vector3 impulseTerm = Vector3.Lerp(moveDirectionImpulse - Vector3.up * moveDirectionImpulse.y, Vector3.zero, Time.time - timeAtStateStart);
 		lastDirection = impulseTerm + airDirection * runSpeed;
 		float maxJumpSpeed = 30f;
-		if(contactFlags == CollisionFlags.Above) {
+		if((contactFlags & CollisionFlags.Above) != 0) {
 			moveDirection = Vector3.zero;
 			Debug.Log("up contact ");
 		} else {
@@ -2009,6 +2010,8 @@ public class MainCharacterControl : MonoBehaviour {
 			jumpDownDuringPlay = true;
 			jumpDown = true;
 		}
+		if(Input.GetButtonDown("Block") && enableInput)
+			blockDown = true;
 		
 		if(!enableAct)
 			return;
@@ -2107,12 +2110,13 @@ public class MainCharacterControl : MonoBehaviour {
 			Move(0f, 0f, 0f, 0f, false, false, false);
 		}
 		else if(enableMove) {
-				Move(controlManager.GetVertical(), controlManager.GetHorizontal(), controlManager.GetVerticalRaw(), controlManager.GetHorizontalRaw(), jumpDown && jumpDownDuringPlay, Input.GetButton("Jump"), Input.GetButtonDown("Block"));
+				Move(controlManager.GetVertical(), controlManager.GetHorizontal(), controlManager.GetVerticalRaw(), controlManager.GetHorizontalRaw(), jumpDown && jumpDownDuringPlay, Input.GetButton("Jump"), blockDown);
 		} else {
 			Move(0f, 0f, 0f, 0f, false, false, false);
 		}
 		
 		jumpDown = false;
+		blockDown = false;
 		
 		if(activePlatform != (Transform) null && activePlatform.tag == "MovingPlatform") {
 			activeGlobalPlatformPoint = transform.position;
@@ -2255,7 +2259,7 @@ public class MainCharacterControl : MonoBehaviour {
 				Color c = smr.material.color;
 				smr.material.color = new Color(c.r, c.g, c.b, 1f);
 			}
-		} else if (a <= 0.99f && lastAlpha > 0.99f) {
+		} else if (a <= 0.99f) {
 			
 			foreach(MeshRenderer mr in renderers) {
 				foreach(Material m in mr.materials) {

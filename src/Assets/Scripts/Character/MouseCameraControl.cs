@@ -108,6 +108,8 @@ public class MouseCameraControl : MonoBehaviour
 	private IEnumerator CaptureScreen()
 	{
 		yield return new WaitForEndOfFrame();
+		if (screenShot != null)
+			Destroy(screenShot);
 		screenShot = new Texture2D(Screen.width, Screen.height);
 		screenShot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
 		screenShot.Apply();

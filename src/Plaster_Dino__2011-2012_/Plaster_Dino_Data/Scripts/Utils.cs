@@ -86,6 +86,7 @@ public class Utils
 		while(found && stepMax >= 0) {
 			found = Physics.CheckCapsule(bottom, top, radius, mask);
 			Debug.DrawLine(bottom - radius * Vector3.up, top + radius * Vector3.up, Color.white, 5);
+			if(!found) break;
 			bottom += step * direction;
 			top = bottom + (height - 2 * radius) * Vector3.up;
 			stepMax --;
@@ -128,7 +129,7 @@ public class Utils
 		OMabs -= Vector3.Dot(OMabs, direction) * direction;
 		float d = OMabs.magnitude;
 		
-		float l = Mathf.Sqrt(radius * radius - d * d);
+		float l = Mathf.Sqrt(Mathf.Max(radius * radius - d * d, 0f));
 		Vector3 center = origin + direction * (Vector3.Dot(contact.point - origin, direction) - l - 0.01f);
 		
 		contactCenter = center;
@@ -813,7 +814,7 @@ public class Utils
 		 
 		// which chunk of the rainbow are we in?
 		float sectorPos = h / 60.0F;
-		int sectorNumber = (int)(sectorPos);
+		int sectorNumber = (int)(sectorPos) % 6;
  		 
 		// get the fractional part of the sector.
 		// that is, where are we in this sector?
@@ -854,7 +855,7 @@ public class Utils
 		    color.g = p;
 		    color.b = v;
 		    break;
-		default:	// case 5:, h is 360
+		default:	// case 5:
 		    color.r = v;
 		    color.g = p;
 		    color.b = q;

@@ -647,6 +647,9 @@ public class Ia : PausableMonoBehaviour
 			}
 		}  
 		
+		if(!heldWeapon[(int) meleePref])
+			meleePref = WeaponType.None;
+		
 		selectedWeapon = WeaponType.None;
 		ShowHeldWeapon(WeaponType.None);
 	}
@@ -1032,7 +1035,7 @@ public class Ia : PausableMonoBehaviour
 			color = Color.Lerp(Color.green, Color.red, timeSeen / visibilityTime);
 			
 			Vector3 va = transform.collider.bounds.center + new Vector3(0, transform.collider.bounds.extents.y - 0.1f, 0);
-	    	Vector3 vb = player.transform.collider.bounds.center + Vector3.up * 0.5f * transform.collider.bounds.extents.y;
+	    	Vector3 vb = player.transform.collider.bounds.center + Vector3.up * 0.5f * player.transform.collider.bounds.extents.y;
 	
 	    	lineRenderer.enabled = true;
 	    	
@@ -1409,7 +1412,8 @@ public class Ia : PausableMonoBehaviour
 		
 		if(keepCalm)
 		{
-			SetNormalState();
+			if(state != State.Normal && !IsKO())
+				SetNormalState();
 			seen = false;
 			lastSeen = false;
 			timeSeen = 0;
