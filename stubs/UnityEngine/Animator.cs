@@ -171,7 +171,7 @@ namespace UnityEngine
 
 		bool InIKPass()
 		{
-			if (!inIK) Debug.LogError("Setting and getting Body Position/Rotation, IK Goals, Lookat and BodyPosition/Rotation is only possible during the OnAnimatorIK callback.");
+			if (!inIK) Debug.LogError("IK goals and weights can be set only inside OnAnimatorIK");
 			return inIK;
 		}
 	}
