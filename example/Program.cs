@@ -38,12 +38,14 @@ public static class Program
 			string[] words = line.Trim().Split(' ', 2);
 			string arg = words.Length > 1 ? words[1] : string.Empty;
 			switch (words[0]) {
-			case "wait": EngineHost.Step(int.Parse(arg)); break;
+			case "wait": int frames; if (!int.TryParse(arg, out frames)) goto default; EngineHost.Step(frames); break;
 			case "press": EngineHost.Press(arg); EngineHost.Step(); break;
 			case "release": EngineHost.Release(arg); EngineHost.Step(); break;
 			case "axis":
 				string[] axis = arg.Split(' ');
-				EngineHost.SetAxis(axis[0], float.Parse(axis[1], System.Globalization.CultureInfo.InvariantCulture));
+				float value;
+				if (axis.Length < 2 || !float.TryParse(axis[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value)) goto default;
+				EngineHost.SetAxis(axis[0], value);
 				EngineHost.Step();
 				break;
 			case "click":

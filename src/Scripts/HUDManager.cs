@@ -69,6 +69,8 @@ public class HUDManager : MonoBehaviour
 	
 	//Offset for menu items
 	private float offset = 0;
+	//Frame whose map move is done (OnGUI runs several times a frame)
+	private int mapMoveFrame = -1;
 	
 	//The player game object
 	private GameObject player;
@@ -755,7 +757,7 @@ public class HUDManager : MonoBehaviour
 				if(backClick)
 				{
 					SaveData.menu.linkCurrentMenu = MenuSaveData.Menu.Main;
-					padId = 4;
+					padId = SaveData.story.ContainsKey("animals") ? 4 : 3;
 					padIdMax = 6;
 				}
 			}
@@ -801,7 +803,7 @@ public class HUDManager : MonoBehaviour
 				if(backClick)
 				{
 					SaveData.menu.linkCurrentMenu = MenuSaveData.Menu.Main;
-					padId = 5;
+					padId = 3 + (SaveData.story.ContainsKey("animals") ? 1 : 0) + (SaveData.story.ContainsKey("flowers") ? 1 : 0);
 					padIdMax = 6;
 				}
 			}
@@ -934,7 +936,7 @@ public class HUDManager : MonoBehaviour
 				cam.aspect = (pos.width/pos.height);
 				
 				//Input handling
-				if(Input.GetButton("Fire1") && GetComponent<MapCamera>().localView)
+				if(Input.GetButton("Fire1") && GetComponent<MapCamera>().localView && mapMoveFrame != Time.frameCount)
 				{
 					Vector3 movingVector_ = new Vector3(Input.GetAxis("Mouse X"), 0f, Input.GetAxis("Mouse Y"));
 					movingVector_ = movingVector_ / pos.height * cam.orthographicSize * 2 * 10;
@@ -951,7 +953,9 @@ public class HUDManager : MonoBehaviour
 				
 					Vector3 movingVector = new Vector3(Input.GetAxis("Horizontal"), 0, Input.GetAxis("Vertical"));
 					movingVector = movingVector / pos.height * cam.orthographicSize * 2 * 10;
-					cam.transform.position += movingVector;
+					if(mapMoveFrame != Time.frameCount)
+						cam.transform.position += movingVector;
+					mapMoveFrame = Time.frameCount;
 				
 					//Out of bound properties
 					float xc = Mathf.Clamp(cam.transform.position.x, player.transform.position.x - 500, player.transform.position.x + 500);

@@ -33,6 +33,7 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public string error { get; private set; }
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
+		public void Dispose() { }
 	}
 
 	public sealed class Coroutine : YieldInstruction

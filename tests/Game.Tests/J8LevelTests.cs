@@ -102,6 +102,27 @@ public class J8LevelTests : GameTest
 		Assert.Contains("Now run to me.", EngineHost.GuiTexts);
 	}
 
+	[Fact]
+	public void AFinishedTutorialLeavesTheHeroFreeAndALoadedStoryIsKept()
+	{
+		Scene("thiefGuildDefault", Tagged("PlayerSpawn", "PlayerSpawn", Vector3.zero), Instructor(new Vector3(0f, 0f, 12f)),
+			() => new GameObject("tutorial").AddComponent<TutorialManager>().gameObject);
+		for (int i = 0; i < 6; i++)
+			SaveData.story["tutorial" + i] = "Done";
+		StartInEditorLevel("thiefGuild");
+		Frames(300);
+		Assert.True(Hero.GetComponent<MainCharacterControl>().enableMove);
+		Assert.DoesNotContain("Well spotted! You have sharp eyes.", EngineHost.GuiTexts);
+		Assert.False(SaveData.hero.IsMissionComplete("theEgg"));
+
+		SaveData.Clear();
+		SaveData.story["scene000Seen"] = "Seen"; // a game saved right after the intro
+		UnityEngine.Object.Instantiate(Resources.Load("Prefabs/Utils/Managers/storyManager"));
+		Frames(2);
+		Assert.Equal(new[] { "scene000Seen" }, SaveData.story.Keys);
+		Assert.False(SaveData.hero.IsMissionComplete("theEgg"));
+	}
+
 	static Func<GameObject> Trigger<T>(string tag, Vector3 position, Action<T> set) where T : Component
 	{
 		return () => {

@@ -123,6 +123,19 @@ public class J9DialogTests : GameTest
 	}
 
 	[Fact]
+	public void JoshsSwimLessonAnswerBooksTheSwimLessonNotTheBoLesson()
+	{
+		LevelWithNpc("masterJosh");
+		SaveData.hero.EnableItem(ItemName.Bo);
+		MasterManager.GetDialogPlayer().Play("masterJoshTutorialSelect");
+		Frames(1);
+		Assert.Contains("Swimming lesson (30)", EngineHost.GuiTexts);
+		Press("Fire1");
+		Assert.True(SaveData.story.ContainsKey("tutorialSwimToDo"));
+		Assert.False(SaveData.story.ContainsKey("tutorialBoToDo"));
+	}
+
+	[Fact]
 	public void SpeakerShowsEachSentenceForItsTimeThenHides()
 	{
 		Speaker speaker = ((GameObject)Object.Instantiate(Resources.Load("Prefabs/Utils/invisibleSpeaker"))).GetComponent<Speaker>();

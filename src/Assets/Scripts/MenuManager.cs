@@ -107,6 +107,8 @@ public class MenuManager : MonoBehaviour {
     private IEnumerator ReadSavesCoroutine()
     {
         isSaving = true;
+        foreach (SaveDisplayData old in saves)
+            if (old.screenshot) Destroy(old.screenshot);
         saves.Clear();
         Debug.Log("Read saves start");
         SaveLoadManager saveload = SaveLoadManager.Get();
@@ -121,6 +123,7 @@ public class MenuManager : MonoBehaviour {
 
                 yield return som;
                 data.screenshot = som.texture;
+                som.Dispose();
                 saves.Add(data);
             }
             else

@@ -82,7 +82,8 @@ public class SaveLoadManager : MonoBehaviour
 
 	IEnumerator LoadFade(string filePath) {
 		//Ensure That Specified Save File Exists
-		LoadSaveDataOnly(filePath);
+		if (!LoadSaveDataOnly(filePath))
+			yield break;
 
 		StoryManager.Get().LoadLevel(SaveData.level, data.PostLoadUpdate);
 
@@ -90,7 +91,7 @@ public class SaveLoadManager : MonoBehaviour
 	}
 
 	public void LoadLevel(string level) {
-		StartCoroutine(LoadFade(level));
+		StoryManager.Get().LoadLevel(level);
 	}
 
 	public bool LoadSaveDataOnly(string filePath) {

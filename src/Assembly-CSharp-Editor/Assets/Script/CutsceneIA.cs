@@ -66,6 +66,8 @@ public class CutsceneIA : MonoBehaviour {
         size = transforms.Length;
         index = 1;
         transform.position = transforms[0].position;
+        if (index >= size)
+            return;
         Debug.Log("to " + Utils.GetFullName(transforms[index].gameObject));
         ComputePath(transform.position, transforms[index].position);
     }
@@ -105,6 +107,7 @@ public class CutsceneIA : MonoBehaviour {
                     }
                     else {
                         currentPath = null;
+                        rigidbody.velocity = Vector3.zero;
                     }
                 }
             }

@@ -27,6 +27,7 @@ public class scene020_aqualumsContest : MonoBehaviour
 	
 	bool show;
 	float alphaTitle;
+	int alphaTitleFrame = -1;
 
 	private GUISkin skin;
 	
@@ -329,7 +330,8 @@ public class scene020_aqualumsContest : MonoBehaviour
 		{
 			speed += Time.deltaTime * 0.1f;
 			speed = Mathf.Clamp(speed,0f,4f);
-			pirateShip.transform.position += (shipGoal.transform.position - pirateShip.transform.position).normalized * speed;
+			Vector3 toGoal = shipGoal.transform.position - pirateShip.transform.position;
+			pirateShip.transform.position += toGoal.normalized * Mathf.Min(speed * 60f * Time.deltaTime, toGoal.magnitude);
 		}
 	}
 	
@@ -345,13 +347,15 @@ public class scene020_aqualumsContest : MonoBehaviour
 		
 		GUI.skin.label.fontSize = (int)(fontFactor * 140); 
 		
+		float alphaStep = alphaTitleFrame != Time.frameCount ? Time.deltaTime / 8f : 0f;
+		alphaTitleFrame = Time.frameCount;
 		if (show)
 		{
-			alphaTitle += Time.deltaTime / 8f;
+			alphaTitle += alphaStep;
 		}
 		else 
 		{
-			alphaTitle -= Time.deltaTime / 8f;
+			alphaTitle -= alphaStep;
 		}
 		
 		alphaTitle = Mathf.Clamp(alphaTitle,0,1);

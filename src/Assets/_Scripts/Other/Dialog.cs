@@ -252,7 +252,7 @@ public class Dialog  {
                 answerKeys.Add("tutorialSwim");
                 answerNexts.Add(string.Empty);
                 answerQuits.Add("X");
-                answerActions.Add("Money -30 Story tutorialBoToDo LoadLevel thiefGuild");
+                answerActions.Add("Money -30 Story tutorialSwimToDo LoadLevel thiefGuild");
                 answerConditions.Add(string.Empty);
             }
             else if(!SaveData.story.ContainsKey("tutorialSlingshotDone"))

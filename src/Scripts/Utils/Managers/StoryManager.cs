@@ -8,6 +8,8 @@ public class StoryManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		if (SaveData.story.Count > 0)
+			return; // a game is under way: keep its story
 		SaveData.story.Add ("tutorial0", string.Empty); // See
 		SaveData.story.Add ("tutorial1", string.Empty); // Run
 		SaveData.story.Add ("tutorial2", string.Empty); // Run and see

@@ -20,7 +20,7 @@ public class TutorialManager : MonoBehaviour
 	GameObject master;
 	GameObject bob;
 	MainCharacterControl playerControl;
-	TutorialState tutorialState = TutorialState.See;
+	TutorialState tutorialState = TutorialState.SimpleTalk;
 	float seenTime;
 	float timer;
 	
