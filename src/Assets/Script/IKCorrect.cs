@@ -27,7 +27,4 @@ public class IKCorrect : MonoBehaviour {
         anim.SetIKPositionWeight(AvatarIKGoal.LeftFoot, 1);
         anim.SetIKPositionWeight(AvatarIKGoal.RightFoot, 1);
     }
-
-	void LateUpdate () {
-    }
 }

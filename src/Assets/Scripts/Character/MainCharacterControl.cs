@@ -2263,7 +2263,8 @@ public class MainCharacterControl : MonoBehaviour {
 			
 			foreach(MeshRenderer mr in renderers) {
 				foreach(Material m in mr.materials) {
-					m.shader = Shader.Find("Transparent/Diffuse");
+					if(lastAlpha > 0.99f)
+						m.shader = Shader.Find("Transparent/Diffuse");
 					if(m.HasProperty("_Color")) {
 						Color c = m.color;
 						m.color = new Color(c.r, c.g, c.b, a);
@@ -2271,7 +2272,8 @@ public class MainCharacterControl : MonoBehaviour {
 				}
 			}
 			foreach(SkinnedMeshRenderer smr in skinnedMeshRenderers) {
-				smr.material.shader = Shader.Find("Custom/Characters/TransparentLightedToon");
+				if(lastAlpha > 0.99f)
+					smr.material.shader = Shader.Find("Custom/Characters/TransparentLightedToon");
 				if(smr.material.HasProperty("_Color")) {
 					Color c = smr.material.color;
 					smr.material.color = new Color(c.r, c.g, c.b, a);
