@@ -580,14 +580,14 @@ public class MainCharacterControl : MonoBehaviour {
 
 		autoAimTarget = FindAutoTarget( Input.GetAxis("Vertical"),  Input.GetAxis("Horizontal") );
 		Vector3 directionFromCamera = GetDirectionFromCamera( Input.GetAxis("Vertical"),  Input.GetAxis("Horizontal"));
-		if(autoAimTarget == (Transform) null) {
+		if(autoAimTarget == null) {
 			if(directionFromCamera.magnitude > 0.1f) 
 				autoAimDirection = directionFromCamera;
 			else
 			autoAimDirection = transform.forward;
 			autoAimPosition = transform.position + autoAimDirection * SaveData.hero.items[(int)selectedItem].range;
 		} else {
-			autoAimDirection = (Vector3) (autoAimTarget.position - transform.position).normalized;
+			autoAimDirection = (autoAimTarget.position - transform.position).normalized;
 			autoAimPosition = autoAimTarget.position;
 		}
 		
@@ -1113,7 +1113,7 @@ public class MainCharacterControl : MonoBehaviour {
 		foreach(GameObject go in gos) {
 			if(Vector3.Distance(go.transform.position, transform.position) < 30f) {
 				Ia iago = go.GetComponent<Ia>();
-				if(iago == (Ia) null)
+				if(iago == null)
                     continue;
                 if(iago.IsAlerted() && Vector3.Distance(transform.position, go.transform.position) < 5f) return true;
 				if(iago.GetState() == Ia.State.Shoot) return true;
@@ -1495,7 +1495,7 @@ public class MainCharacterControl : MonoBehaviour {
 		lineRenderer.SetVertexCount(2);
         lineRenderer.SetWidth(.2f,.2f);	
 		lineRenderer.material.mainTextureScale = new Vector2((rightHandTransform.position - climbObjectivePoint - eyePosition).magnitude, 1f);
-		if(Camera.main != (Camera) null) {
+		if(Camera.main != null) {
 			Camera.main.GetComponent<MouseCameraControl>().SetFov(85f, 0.1f);
 		} else Debug.LogError("Camera.main null? dans maincharacter.cs");
 		
@@ -1528,7 +1528,7 @@ public class MainCharacterControl : MonoBehaviour {
 		CharacterSmoothOrient(moveDirection);
 		CharacterMove(moveDirection * Time.deltaTime);
 		if(Time.time > timeAtStateStart + 1f) {
-			if(Camera.main != (Camera) null) {
+			if(Camera.main != null) {
 				Camera.main.GetComponent<MouseCameraControl>().SetFov(85f, 0.1f);
 			} else Debug.LogError("Camera.main null? dans maincharacter.cs");
 			
@@ -1611,7 +1611,7 @@ public class MainCharacterControl : MonoBehaviour {
 		} else {
 			heldItem[(int)ItemName.Bo].GetComponent<BoxCollider>().size = new Vector3(.9f, 1.2f, .9f);
 			heldItem[(int)ItemName.Bo].GetComponent<Weapon>().impactPower = 3f;
-			heldItem[(int)ItemName.Bo].GetComponent<Weapon>().damage = (float) animator.GetInteger("AttackNumber");
+			heldItem[(int)ItemName.Bo].GetComponent<Weapon>().damage = animator.GetInteger("AttackNumber");
 			heldItem[(int)ItemName.Bo].GetComponent<MeleeWeaponTrail>().Emit = animator.GetFloat("AttackHitR") > 0f;
 		}
 		
@@ -2106,7 +2106,7 @@ public class MainCharacterControl : MonoBehaviour {
 			Move(0f, 0f, 0f, 0f, false, false, false);
 		}
 		else if(GameManager.GetInGameState() != GameManager.InGameState.Play
-					|| controlManager == (ControlManager) null) {
+					|| controlManager == null) {
 			Move(0f, 0f, 0f, 0f, false, false, false);
 		}
 		else if(enableMove) {
@@ -2118,7 +2118,7 @@ public class MainCharacterControl : MonoBehaviour {
 		jumpDown = false;
 		blockDown = false;
 		
-		if(activePlatform != (Transform) null && activePlatform.tag == "MovingPlatform") {
+		if(activePlatform != null && activePlatform.tag == "MovingPlatform") {
 			activeGlobalPlatformPoint = transform.position;
 			activeLocalPlatformPoint = activePlatform.InverseTransformPoint(transform.position);
 			activeGlobalPlatformRotation = transform.rotation;
@@ -2287,7 +2287,7 @@ public class MainCharacterControl : MonoBehaviour {
 	public Vector3 GetCurrentTargetPosition() {
 		
 		Vector3 targetPosition2;
-		if(autoAimTarget != (Transform) null && Input.GetButton("Block")) {
+		if(autoAimTarget != null && Input.GetButton("Block")) {
 			targetPosition2 = autoAimTarget.position + Vector3.up;
 		} else {
             targetPosition2 = mainCamera.camera.ViewportToWorldPoint(new Vector3(0.5f, 1f - targetHeightCoeff, 100f));
@@ -2319,7 +2319,7 @@ public class MainCharacterControl : MonoBehaviour {
 		foreach(Collider col in cols) {
 			if(col.gameObject.tag == "Guard" && !col.GetComponent<Ia>().IsKO()) {
 				deltaPos = col.transform.position - transform.position;
-				if(autoTarget == (Collider) null) {
+				if(autoTarget == null) {
 					autoTarget = col;
 					deltaPosMemory = autoTarget.transform.position - transform.position;
 				} else {
@@ -2340,7 +2340,7 @@ public class MainCharacterControl : MonoBehaviour {
 		Vector3 targetPosition = Vector3.zero;
 		Item[] items = SaveData.hero.items;
 		Transform spawn = heldItem[(int)item].transform.Find("ammoPoint");
-		if(spawn == (Transform) null)
+		if(spawn == null)
 			weapon = heldItem[(int)item].transform.position;
 		else
 			weapon = spawn.position;
@@ -2349,7 +2349,7 @@ public class MainCharacterControl : MonoBehaviour {
 		RaycastHit hitCentered;
 		bool hitTargetCentered = false;
 		if(Input.GetButton("Block") 
-			&& autoAimTarget != (Transform) null) {
+			&& autoAimTarget != null) {
 			hitTargetCentered = true;
 			targetPosition = autoAimTarget.position + Vector3.up;
 			targetGOCentered = autoAimTarget.gameObject;
@@ -2423,7 +2423,7 @@ public class MainCharacterControl : MonoBehaviour {
 	}
 
 	private void Refresh3DGUI() {
-		if(autoAimTarget != (Transform) null) {
+		if(autoAimTarget != null) {
 			autoAim.transform.position = autoAimTarget.position + Vector3.up * 2.5f;
 			autoAim.transform.localScale = Vector3.one * Vector3.Distance(mainCamera.transform.position, autoAim.transform.position) * 0.1f;
 		} else {
