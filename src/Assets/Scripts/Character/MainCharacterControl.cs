@@ -1251,13 +1251,13 @@ public class MainCharacterControl : MonoBehaviour {
 			float horizontalFactor = -horizontal * Mathf.Sign(Vector3.Dot(fp, lastContactFrame.right)) ;
 			Vector3 movingRight = Vector3.Cross(Vector3.up, hit.normal);
 			movingRight.Normalize();
-			float mayday = Vector3.Dot(movingRight, moveDirection);
-			moveDirection = moveDirection - mayday * movingRight;
+			float lateralSpeed = Vector3.Dot(movingRight, moveDirection);
+			moveDirection = moveDirection - lateralSpeed * movingRight;
 			float limitVal = moveDirection.magnitude * 0.3f;
-			mayday = mayday + horizontalFactor * 0.3f;
-			mayday = Mathf.Clamp(mayday, -limitVal, limitVal);
-			mayday = Mathf.Lerp(mayday, 0, 2*Time.deltaTime);
-			moveDirection = moveDirection + mayday * movingRight;
+			lateralSpeed = lateralSpeed + horizontalFactor * 0.3f;
+			lateralSpeed = Mathf.Clamp(lateralSpeed, -limitVal, limitVal);
+			lateralSpeed = Mathf.Lerp(lateralSpeed, 0, 2*Time.deltaTime);
+			moveDirection = moveDirection + lateralSpeed * movingRight;
 		}
 		if(moveDirection.magnitude > slidePower)
 			moveDirection = moveDirection.normalized * slidePower;
@@ -1425,12 +1425,12 @@ public class MainCharacterControl : MonoBehaviour {
 		float deltaTime = Time.time - climbStartTime;
 		deltaTime = deltaTime / timeClimbStep;
 		deltaTime = Mathf.Clamp(deltaTime, 0f, 1f);
-		Vector3 endPosition2 = new Vector3(climbObjectiveNormal.x, 0, climbObjectiveNormal.z);
-		endPosition2.Normalize();
+		Vector3 endNormal2 = new Vector3(climbObjectiveNormal.x, 0, climbObjectiveNormal.z);
+		endNormal2.Normalize();
 		Vector3 origin2 = new Vector3(climbStartNormal.x, 0, climbStartNormal.z);
 		origin2.Normalize();
 		Quaternion currentRot2 = Quaternion.LookRotation(-origin2, Vector3.up);
-		Quaternion objectiveRot2 = Quaternion.LookRotation(-endPosition2, Vector3.up);
+		Quaternion objectiveRot2 = Quaternion.LookRotation(-endNormal2, Vector3.up);
 		transform.rotation = Quaternion.Slerp(currentRot2, objectiveRot2, deltaTime);
 		
 		Quaternion currentRot = Quaternion.LookRotation(-climbStartNormal, Vector3.up);
@@ -2286,21 +2286,21 @@ public class MainCharacterControl : MonoBehaviour {
 
 	public Vector3 GetCurrentTargetPosition() {
 		
-		Vector3 targetPosition2;
+		Vector3 targetPosition;
 		if(autoAimTarget != null && Input.GetButton("Block")) {
-			targetPosition2 = autoAimTarget.position + Vector3.up;
+			targetPosition = autoAimTarget.position + Vector3.up;
 		} else {
-            targetPosition2 = mainCamera.camera.ViewportToWorldPoint(new Vector3(0.5f, 1f - targetHeightCoeff, 100f));
+            targetPosition = mainCamera.camera.ViewportToWorldPoint(new Vector3(0.5f, 1f - targetHeightCoeff, 100f));
 		}
 		
-		return targetPosition2;
+		return targetPosition;
 	}
 	
 	private Transform FindAutoTarget(float vertical, float horizontal) {
-		bool c1 = selectedItem == ItemName.Flute;
-		bool c2 = selectedItem == ItemName.Grapple;
+		bool fluteSelected = selectedItem == ItemName.Flute;
+		bool grappleSelected = selectedItem == ItemName.Grapple;
 		
-		if(c1 || c2) {
+		if(fluteSelected || grappleSelected) {
 			return null;
 		}
 		
@@ -2399,13 +2399,13 @@ public class MainCharacterControl : MonoBehaviour {
 						weaponDistance = -1f;
 					} else {
 						RaycastHit wireCastOutput;
-						Vector3 ccwe = targetPoint - transform.position;
+						Vector3 toTarget = targetPoint - transform.position;
 						float factorHeight = 0.5f;
 						Vector3 capsulePoint1 = transform.position + (controller.height * (0.5f - factorHeight / 2f) + controller.radius) * Vector3.up;
 						Vector3 capsulePoint2 = transform.position + (controller.height * (0.5f + factorHeight / 2f) - controller.radius) * Vector3.up;
 						float maxDistance = Mathf.Sqrt(controller.height * factorHeight * 0.5f * controller.height * factorHeight * 0.5f + 2*controller.radius*controller.radius);
-						bool contactCast = Physics.CapsuleCast(capsulePoint1, capsulePoint2, controller.radius, ccwe,
-							out wireCastOutput, ccwe.magnitude, Utils.playerGrapleCastMask);
+						bool contactCast = Physics.CapsuleCast(capsulePoint1, capsulePoint2, controller.radius, toTarget,
+							out wireCastOutput, toTarget.magnitude, Utils.playerGrapleCastMask);
 						Debug.Log(Time.time + " contact " + contactCast);
 						if(contactCast) {
 							Debug.DrawLine(wireCastOutput.point, wireCastOutput.point + wireCastOutput.normal, Color.red);
@@ -2472,18 +2472,18 @@ public class MainCharacterControl : MonoBehaviour {
 			
 			float windowValue = 0.1f * width;
 
-			Color wolor = new Color(1f, 0f, 0f);
+			Color color = new Color(1f, 0f, 0f);
 			
-			if(weaponDistance > 0 && weaponDistance < SaveData.hero.items[(int)selectedItem].range) wolor = new Color(1f, 1f, 1f);
-			if(weaponDistance >= SaveData.hero.items[(int)selectedItem].range) wolor = new Color(1f, 0.5f, 0f);
-			wolor = new Color(wolor.r, wolor.g, wolor.b, (factor == 1) ? 1f : 0.25f);
-			Color mlolm = GUI.color;
-			GUI.color = wolor;
-			Matrix4x4 lomlo = GUI.matrix;
+			if(weaponDistance > 0 && weaponDistance < SaveData.hero.items[(int)selectedItem].range) color = new Color(1f, 1f, 1f);
+			if(weaponDistance >= SaveData.hero.items[(int)selectedItem].range) color = new Color(1f, 0.5f, 0f);
+			color = new Color(color.r, color.g, color.b, (factor == 1) ? 1f : 0.25f);
+			Color oldColor = GUI.color;
+			GUI.color = color;
+			Matrix4x4 oldMatrix = GUI.matrix;
 			GUIUtility.RotateAroundPivot(timeSinceDown[(int)selectedItem] * 20f, new Vector2(xPos, yPos));
             GUI.DrawTexture(new Rect(xPos - 0.5f * zoomFactor * windowValue, yPos - 0.5f * zoomFactor * windowValue, zoomFactor * windowValue, zoomFactor * windowValue), targetTextures[(int)selectedItem]);
-			GUI.matrix = lomlo;
-			GUI.color = mlolm;
+			GUI.matrix = oldMatrix;
+			GUI.color = oldColor;
 		}
 	}
 
