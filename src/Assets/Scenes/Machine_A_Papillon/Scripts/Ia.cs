@@ -580,13 +580,13 @@ public class Ia : PausableMonoBehaviour
 		
 		if(rangePref == WeaponType.Anchor || meleePref == WeaponType.Anchor)
 		{
-			hungWeapon[(int) WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot")) as GameObject;
+			hungWeapon[(int) WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot"));
 			hungWeapon[(int) WeaponType.Anchor].transform.parent = backWeapon;
 			hungWeapon[(int) WeaponType.Anchor].transform.localRotation = Quaternion.Euler(0f, 90f, 90f);
 			hungWeapon[(int) WeaponType.Anchor].transform.localPosition = Vector3.zero;
 			Destroy(hungWeapon[(int) WeaponType.Anchor].collider);
 			
-			heldWeapon[(int) WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot")) as GameObject;
+			heldWeapon[(int) WeaponType.Anchor] = Utils.Instantiate(Resources.Load("Prefabs/Items/anchorRoot"));
 			heldWeapon[(int) WeaponType.Anchor].transform.parent = handWeapon;
 			heldWeapon[(int) WeaponType.Anchor].transform.localPosition = new Vector3(0, 0, 0);
 			heldWeapon[(int) WeaponType.Anchor].transform.localRotation = Quaternion.Euler(0f, 90f, 90f);
@@ -595,13 +595,13 @@ public class Ia : PausableMonoBehaviour
 
 		if(meleePref == WeaponType.Sword)
 		{
-			hungWeapon[(int) WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword")) as GameObject;
+			hungWeapon[(int) WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword"));
 			hungWeapon[(int) WeaponType.Sword].transform.parent = backWeapon;
 			hungWeapon[(int) WeaponType.Sword].transform.localRotation = Quaternion.Euler(0f, 90f, 90f);
 			hungWeapon[(int) WeaponType.Sword].transform.localPosition = Vector3.zero;
 			Destroy(hungWeapon[(int) WeaponType.Sword].collider);
 			
-			heldWeapon[(int) WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword")) as GameObject;
+			heldWeapon[(int) WeaponType.Sword] = Utils.Instantiate(Resources.Load("Prefabs/Items/guardSword"));
 			heldWeapon[(int) WeaponType.Sword].transform.parent = handWeapon;
 			heldWeapon[(int) WeaponType.Sword].transform.localPosition = new Vector3(0, 0, 0);
 			heldWeapon[(int) WeaponType.Sword].transform.localRotation = Quaternion.Euler(0f, 90f, 90f);
@@ -610,7 +610,7 @@ public class Ia : PausableMonoBehaviour
 		
 		if(rangePref == WeaponType.Crossbow)
 		{
-			hungWeapon[(int) WeaponType.Crossbow] = Utils.Instantiate(Resources.Load("Prefabs/Items/crossbow")) as GameObject;
+			hungWeapon[(int) WeaponType.Crossbow] = Utils.Instantiate(Resources.Load("Prefabs/Items/crossbow"));
 			hungWeapon[(int) WeaponType.Crossbow].transform.parent = Utils.FindTransform(transform, "lowerArm_l");
 			hungWeapon[(int) WeaponType.Crossbow].transform.localRotation = Quaternion.Euler(0f, 90f, 90f);
 			hungWeapon[(int) WeaponType.Crossbow].transform.localPosition = Vector3.zero;
@@ -621,7 +621,7 @@ public class Ia : PausableMonoBehaviour
 		
 		if(rangePref == WeaponType.RobotLaser)
 		{
-			hungWeapon[(int) WeaponType.RobotLaser] = Utils.Instantiate(Resources.Load("Prefabs/Items/robotLaser")) as GameObject;
+			hungWeapon[(int) WeaponType.RobotLaser] = Utils.Instantiate(Resources.Load("Prefabs/Items/robotLaser"));
 			hungWeapon[(int) WeaponType.RobotLaser].transform.parent = Utils.FindTransform(transform, "arm_l");
 			hungWeapon[(int) WeaponType.RobotLaser].transform.localRotation = Quaternion.Euler(0f, 90f, 90f);
 			hungWeapon[(int) WeaponType.RobotLaser].transform.localPosition = Vector3.zero;
@@ -629,7 +629,7 @@ public class Ia : PausableMonoBehaviour
 			heldWeapon[(int) WeaponType.RobotLaser] = hungWeapon[(int) WeaponType.RobotLaser];
 		}
 		
-		heldWeapon[(int) WeaponType.None] = Utils.Instantiate(Resources.Load("Prefabs/Items/fistRoot")) as GameObject;
+		heldWeapon[(int) WeaponType.None] = Utils.Instantiate(Resources.Load("Prefabs/Items/fistRoot"));
 		heldWeapon[(int) WeaponType.None].transform.parent = handWeapon; 
 		heldWeapon[(int) WeaponType.None].transform.localPosition = new Vector3(-0.25f, 0, 0);
 		heldWeapon[(int) WeaponType.None].transform.localEulerAngles = Vector3.zero;
@@ -714,7 +714,7 @@ public class Ia : PausableMonoBehaviour
 		}
 		else
 		{
-			GameObject pathgo = Utils.Instantiate(Resources.Load("Prefabs/Utils/path"), transform.position, transform.rotation) as GameObject;
+			GameObject pathgo = Utils.Instantiate(Resources.Load("Prefabs/Utils/path"), transform.position, transform.rotation);
 			Transform testPath = pathgo.transform;
 	        transforms = new Transform[1];
 	        transforms[0] = testPath;
