@@ -407,8 +407,7 @@ public class Ia : PausableMonoBehaviour
 	
     public void SetStunnedState(Vector3 impactSpeed, bool block)
     {
-    	State stateTmp = state;
-    	Debug.Log("old " + stateTmp);
+    	Debug.Log("old " + state);
 		state = State.Stunned;
 		InitState();
 		
