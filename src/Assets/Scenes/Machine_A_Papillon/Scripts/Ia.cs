@@ -68,9 +68,9 @@ public class Ia : PausableMonoBehaviour
 	public WeaponType meleePref = WeaponType.Anchor;
 	private WeaponType selectedWeapon = WeaponType.Anchor;
 
-	private GameObject[] heldWeapon = new GameObject[6];
-	private GameObject[] hungWeapon = new GameObject[6];
-	private Transform[] weaponShootOffset = new Transform[6];
+	private GameObject[] heldWeapon = new GameObject[(int) WeaponType.Max];
+	private GameObject[] hungWeapon = new GameObject[(int) WeaponType.Max];
+	private Transform[] weaponShootOffset = new Transform[(int) WeaponType.Max];
 	
 	private float horizontalFov = 0.86f;
 	private float verticalFov = 0.86f;
