@@ -936,8 +936,8 @@ public class Utils
 
 		GameObject g = null;
 				
-		if(i == 0 && SaveData.hero.items[2].enabled)						g = Instantiate("Prefabs/Items/arrows", position + Vector3.up * 0.5f, Quaternion.identity);
-		if(i == 1 && SaveData.hero.items[5].enabled)						g = Instantiate("Prefabs/Items/bombItem", position + Vector3.up * 0.5f, Quaternion.identity);
+		if(i == 0 && SaveData.hero.items[(int)ItemName.Arrow].enabled)						g = Instantiate("Prefabs/Items/arrows", position + Vector3.up * 0.5f, Quaternion.identity);
+		if(i == 1 && SaveData.hero.items[(int)ItemName.Bomb].enabled)						g = Instantiate("Prefabs/Items/bombItem", position + Vector3.up * 0.5f, Quaternion.identity);
 		if(i == 2)															g = Instantiate("Prefabs/Items/magnetiteItem", position + Vector3.up * 0.5f, Quaternion.identity);
 		if(i == 3)															g = Instantiate("Prefabs/Items/apple", position + Vector3.up * 0.5f, Quaternion.identity);
 		
