@@ -21,7 +21,7 @@ public class SplashControl : MonoBehaviour {
 
         this.speed = Random.Range(0.0f, 1.0f);
         this.rotationSpeed = Random.Range(0.0f, 10.0f);
-        this.angleX = (float)Random.Range(0, 20);
+        this.angleX = Random.Range(0, 20);
         transform.rotation = transform.rotation * Quaternion.Euler(this.angleX, 0.0f, 0.0f);
         transform.localScale = Vector3.zero;
         this.mesh = transform.Find("waterSplash").gameObject;
