@@ -128,7 +128,7 @@ public class KoiControl : MonoBehaviour
 				jumpStage = 1;
 				Vector3 pos = transform.position;
 				pos.y = ySurface;
-				GameObject ripples = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"), pos, Quaternion.identity) as GameObject;
+				GameObject ripples = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"), pos, Quaternion.identity);
 				ParticleSystem particleSystem = ripples.GetComponentInChildren<ParticleSystem>();
 				particleSystem.startSize = 3;
 				particleSystem.startLifetime = 3;
@@ -138,12 +138,12 @@ public class KoiControl : MonoBehaviour
 				jumpStage = 2;
 				Vector3 pos = transform.position;
 				pos.y = ySurface;
-				GameObject masterSound = Utils.Instantiate(Resources.Load("Prefabs/Utils/mediumWaterSplashSound"), pos, Quaternion.identity) as GameObject;
-				GameObject ripples = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"), pos, Quaternion.identity) as GameObject;
+				GameObject masterSound = Utils.Instantiate(Resources.Load("Prefabs/Utils/mediumWaterSplashSound"), pos, Quaternion.identity);
+				GameObject ripples = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"), pos, Quaternion.identity);
 				ParticleSystem particleSystem = ripples.GetComponentInChildren<ParticleSystem>();
 				particleSystem.startSize = 3;
 				particleSystem.startLifetime = 3;
-				GameObject splash = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterSplash"), pos, Quaternion.Euler(0f, (float)Random.Range(0, 360), 0f)) as GameObject;
+				GameObject splash = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterSplash"), pos, Quaternion.Euler(0f, Random.Range(0, 360), 0f));
 			}
 		}
 		else

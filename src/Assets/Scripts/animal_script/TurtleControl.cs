@@ -148,7 +148,7 @@ public class TurtleControl : MonoBehaviour
 				if (moveDirection.magnitude > 5f) {
 					Utils.Instantiate ("Prefabs/Effects/Particles/Water/turtleWaterSplashDroplets", transform.position, Quaternion.identity);
 					Camera.main.GetComponent<MouseCameraControl> ().SetBuzz (Utils.PowerFromDistanceToCam (30f, transform.position), 0.5f);
-					GameObject soundEcho = Utils.Instantiate (Resources.Load ("Prefabs/Utils/SoundEcho"), transform.position, Quaternion.identity) as GameObject;
+					GameObject soundEcho = Utils.Instantiate (Resources.Load ("Prefabs/Utils/SoundEcho"), transform.position, Quaternion.identity);
 					soundEcho.GetComponent<SoundEcho> ().radius = 50f;
 				}
 				moveDirection = Vector3.zero;
