@@ -43,8 +43,7 @@ public class SplashControl : MonoBehaviour {
         // scale
         float scaleY = -tRel*(tRel-1f) / 0.25f * this.maxHeight;
         float scaleX = tRel*0.75f * this.maxHeight + 0.1f; //cap for the low jump
-        Vector3 scale = new Vector3(scaleX, scaleY, 1.0f);
-        transform.localScale = scale;
+        transform.localScale = new Vector3(scaleX, scaleY, 1.0f);
 
         // position forward
         transform.position = transform.position + this.speed*Time.deltaTime*transform.forward;
