@@ -14,9 +14,9 @@ public class SplashControl : MonoBehaviour {
     private float timeStart;
 
     void Start () {
-        float g = 4f;
-        this.maxHeight = (g*g)/(2*9.81f);
-        this.delay = 2.0f*g/9.81f;
+        float vSpeed = 4f;
+        this.maxHeight = (vSpeed*vSpeed)/(2*9.81f);
+        this.delay = 2.0f*vSpeed/9.81f;
         Destroy(gameObject, this.delay + 1f);
 
         this.speed = Random.Range(0.0f, 1.0f);
