@@ -104,9 +104,9 @@ public class Manta : MonoBehaviour
 		float dAngle = 40;
 		float rotationZ; // Angle by OZ
 
-		Vector3 diff = (targetTransform.position + targetOffset);
-		diff.y = transform.position.y;
-		Vector3 moveDirection = diff - transform.position;
+		Vector3 targetPos = (targetTransform.position + targetOffset);
+		targetPos.y = transform.position.y;
+		Vector3 moveDirection = targetPos - transform.position;
 		moveDirection.Normalize();
 		
 		if (Vector3.Dot(transform.right, moveDirection) < -0.05f || Vector3.Dot(transform.forward, moveDirection) < -0.9f)
@@ -188,9 +188,9 @@ public class Manta : MonoBehaviour
 			angles.z = 0f;
 		}
 		
-		Vector3 pos1 = transform.forward;
-		pos1.y = 0;
-		transform.position += pos1 * Time.deltaTime * speed;
+		Vector3 forward = transform.forward;
+		forward.y = 0;
+		transform.position += forward * Time.deltaTime * speed;
 		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(angles), 0.2f);
 
 		float chanceUpdate = 10;
