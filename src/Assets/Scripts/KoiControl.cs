@@ -162,9 +162,9 @@ public class KoiControl : MonoBehaviour
 			angles.z = 0f;
 		}
 		
-		Vector3 pos1 = transform.forward;
-		pos1.y = 0;
-		transform.position += pos1 * Time.deltaTime * speed;
+		Vector3 forward = transform.forward;
+		forward.y = 0;
+		transform.position += forward * Time.deltaTime * speed;
 		transform.position = new Vector3(transform.position.x, yNew, transform.position.z);;
 		transform.rotation = Quaternion.Slerp(transform.rotation, Quaternion.Euler(angles), 0.2f);
 	}
