@@ -165,9 +165,9 @@ public class TurtleControl : MonoBehaviour
 				Debug.LogError ("Camera.main null? dans turtle.cs");
 			}
 			if (Random.Range (0f, 1f) < Time.deltaTime && !goDown) {
-				GameObject tmp2 = (GameObject)(Instantiate (Resources.Load ("Prefabs/Effects/speedTrailParticle")));
-				tmp2.transform.parent = transform;
-				tmp2.transform.localPosition = new Vector3 (Random.Range (-8f, 8f), Random.Range (0f, 8f), Random.Range (-2f, 0f));
+				GameObject speedTrail = (GameObject)(Instantiate (Resources.Load ("Prefabs/Effects/speedTrailParticle")));
+				speedTrail.transform.parent = transform;
+				speedTrail.transform.localPosition = new Vector3 (Random.Range (-8f, 8f), Random.Range (0f, 8f), Random.Range (-2f, 0f));
 			}
 			if (Random.Range (0f, 1f) < Time.deltaTime && !goDown) {
 				TeleportUtils.AddToTeleportList (Utils.Instantiate ("Prefabs/Effects/Particles/Water/turtleWaterSplashDroplets", transform.position, Quaternion.identity));
