@@ -10,13 +10,13 @@ public class LevelManager : MonoBehaviour
 
 	public static LevelManager Get() 
 	{
-		GameObject masterManager = GameObject.FindGameObjectWithTag("LevelManager");
-		if(masterManager == null)
+		GameObject go = GameObject.FindGameObjectWithTag("LevelManager");
+		if(go == null)
 		{
-			masterManager = (GameObject)Instantiate(Resources.Load("Prefabs/Utils/Managers/levelManager"));
+			go = (GameObject)Instantiate(Resources.Load("Prefabs/Utils/Managers/levelManager"));
 		}
 
-		return masterManager.GetComponent<LevelManager>();
+		return go.GetComponent<LevelManager>();
 	}
 
 	string lastInZone = string.Empty;
