@@ -14,14 +14,14 @@ public class SplashControl : MonoBehaviour {
     private float timeStart;
 
     void Start () {
-        float g = 4f;
-        this.maxHeight = (g*g)/(2*9.81f);
-        this.delay = 2.0f*g/9.81f;
+        float vSpeed = 4f;
+        this.maxHeight = (vSpeed*vSpeed)/(2*9.81f);
+        this.delay = 2.0f*vSpeed/9.81f;
         Destroy(gameObject, this.delay + 1f);
 
         this.speed = Random.Range(0.0f, 1.0f);
         this.rotationSpeed = Random.Range(0.0f, 10.0f);
-        this.angleX = (float)Random.Range(0, 20);
+        this.angleX = Random.Range(0, 20);
         transform.rotation = transform.rotation * Quaternion.Euler(this.angleX, 0.0f, 0.0f);
         transform.localScale = Vector3.zero;
         this.mesh = transform.Find("waterSplash").gameObject;
@@ -43,8 +43,7 @@ public class SplashControl : MonoBehaviour {
         // scale
         float scaleY = -tRel*(tRel-1f) / 0.25f * this.maxHeight;
         float scaleX = tRel*0.75f * this.maxHeight + 0.1f; //cap for the low jump
-        Vector3 scale = new Vector3(scaleX, scaleY, 1.0f);
-        transform.localScale = scale;
+        transform.localScale = new Vector3(scaleX, scaleY, 1.0f);
 
         // position forward
         transform.position = transform.position + this.speed*Time.deltaTime*transform.forward;
