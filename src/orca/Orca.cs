@@ -211,7 +211,7 @@ public class Orca : MonoBehaviour {
 				// create a little splash when leaving the water
 	            Vector3 pos = transform.position;
 	            pos.y = ySurface;
-	            GameObject splash = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"),pos,Quaternion.identity);
+	            GameObject splash = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"),pos,Quaternion.identity);
 	            // get the particle system and change it proportionaly to the sizee of the orca
 				ParticleSystem ps = splash.GetComponentInChildren<ParticleSystem>();
 	            ps.startSize = scale*6;
@@ -219,7 +219,7 @@ public class Orca : MonoBehaviour {
 				// some orcas don't have splashs may very different ones
 				if(jumps[jumpNb].splash){
 					// creates the gameObject set in the jumps array
-					splash = (GameObject)Utils.Instantiate(jumps[jumpNb].splashGameObject,pos,Quaternion.LookRotation(transform.forward));
+					splash = Utils.Instantiate(jumps[jumpNb].splashGameObject,pos,Quaternion.LookRotation(transform.forward));
 				}
 			}
 			// creates a little splash when getting back into the water
@@ -227,12 +227,12 @@ public class Orca : MonoBehaviour {
 				jumpStage = 2;
 				Vector3 pos = transform.position;
 				pos.y = ySurface;
-				GameObject splash = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"),pos,Quaternion.identity);
+				GameObject splash = Utils.Instantiate(Resources.Load("Prefabs/Effects/waterRipples"),pos,Quaternion.identity);
 				ParticleSystem ps = splash.GetComponentInChildren<ParticleSystem>();
 				ps.startSize = scale*6;
 				ps.startLifetime = scale*6;
 				if(jumps[jumpNb].splash){
-					splash = (GameObject)Utils.Instantiate(jumps[jumpNb].splashGameObject,pos,Quaternion.LookRotation(transform.forward));
+					splash = Utils.Instantiate(jumps[jumpNb].splashGameObject,pos,Quaternion.LookRotation(transform.forward));
 				}
 			}
 	        // make the orca really turn during the jump (one jumping animation doesn't turn the orca around)

@@ -52,20 +52,20 @@ public class Chest : MonoBehaviour {
 		
 		GameObject go = null;
 		if(words[0] == "magnetite") {
-			go = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Items/magnetiteRoot"), player.transform.position, Quaternion.identity);
+			go = Utils.Instantiate(Resources.Load("Prefabs/Items/magnetiteRoot"), player.transform.position, Quaternion.identity);
 		}
 		if(words[0] == "blueMagnetite") {
-			go = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Items/blueMagnetite"), player.transform.position, Quaternion.identity);
+			go = Utils.Instantiate(Resources.Load("Prefabs/Items/blueMagnetite"), player.transform.position, Quaternion.identity);
 		}
 		if(words[0] == "redMagnetite") {
-			go = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Items/redMagnetite"), player.transform.position, Quaternion.identity);
+			go = Utils.Instantiate(Resources.Load("Prefabs/Items/redMagnetite"), player.transform.position, Quaternion.identity);
 		}
 		
 		if(words[0] == "captainKey") {
-			go = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Items/captainKey"), player.transform.position, Quaternion.identity);
+			go = Utils.Instantiate(Resources.Load("Prefabs/Items/captainKey"), player.transform.position, Quaternion.identity);
 		}
 		if(words[0] == "boItem") {
-			go = (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Items/boItem"), player.transform.position, Quaternion.identity);
+			go = Utils.Instantiate(Resources.Load("Prefabs/Items/boItem"), player.transform.position, Quaternion.identity);
 		}
 
 		if(go) {

@@ -21,7 +21,7 @@ public class CollectibleItem : MonoBehaviour {
 
 		if(Utils.GetPlayer(other.gameObject) && collider.enabled) {
 			Debug.Log("trigger enter "+other.gameObject.name);
-			GameObject takenI =  (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Utils/takenItem"));
+			GameObject takenI =  Utils.Instantiate(Resources.Load("Prefabs/Utils/takenItem"));
 			{
 				GameObject mesh = GetComponentInChildren<MeshRenderer>().gameObject;
 				Debug.Log("create takenItem "+mesh);

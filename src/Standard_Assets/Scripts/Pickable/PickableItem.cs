@@ -30,7 +30,7 @@ public class PickableItem : MonoBehaviour {
 		}
 		if(Utils.GetPlayer(other.gameObject) && collider.enabled) {
 			Debug.Log("trigger enter "+other.gameObject.name);
-			GameObject takenI =  (GameObject)Utils.Instantiate(Resources.Load("Prefabs/Utils/takenItem"));
+			GameObject takenI =  Utils.Instantiate(Resources.Load("Prefabs/Utils/takenItem"));
 			MeshRenderer mr;
 			if((mr = GetComponentInChildren<MeshRenderer>()) != null) {
 				Debug.Log("create takenItem "+mr.gameObject);
