@@ -8,7 +8,7 @@ public class EnvironmentWater : MonoBehaviour {
 	private Vector3 scale;
 	
 	public Vector4 offsetMove = new Vector4(0,-0.5f,0,0);
-	private Vector4 offset = (Vector4)Vector2.zero;
+	private Vector4 offset = Vector2.zero;
 	
 	void Start () 
 	{
@@ -21,7 +21,7 @@ public class EnvironmentWater : MonoBehaviour {
             }
 		}
 		
-		offset = (Vector4)new Vector2(Random.Range(0f,1f),Random.Range(0f,1f));
+		offset = new Vector2(Random.Range(0f,1f),Random.Range(0f,1f));
 		scale = transform.localScale;
 	}
 	
