@@ -9,11 +9,6 @@ public class EnergySource : MonoBehaviour
     private Transform capsule;
     public List<GameObject> switches = new List<GameObject>();
 
-    public EnergySource()
-    {
-
-    }
-
     public bool IsSwitchable()
     {
         return string.IsNullOrEmpty(inventoryKey) || isOn || SaveData.inventory.ContainsKey(inventoryKey);
