@@ -241,12 +241,12 @@ public class MasterManager : MonoBehaviour
 			SaveData.hero.EnableItem(ItemName.Apple);
 			SaveData.hero.EnableItem(ItemName.ConchShell);
 
-			SaveData.hero.items[2].ammo = 100;
-			SaveData.hero.items[8].ammo = 100;
-			SaveData.hero.items[5].ammo = 200;
-			SaveData.hero.items[4].range = 5000.0f;
-			SaveData.hero.items[6].ammo = 20;
-			SaveData.hero.items[9].ammo = 10;
+			SaveData.hero.items[(int)ItemName.Arrow].ammo = 100;
+			SaveData.hero.items[(int)ItemName.MagneticArrow].ammo = 100;
+			SaveData.hero.items[(int)ItemName.Bomb].ammo = 200;
+			SaveData.hero.items[(int)ItemName.Grapple].range = 5000.0f;
+			SaveData.hero.items[(int)ItemName.RegenFruit].ammo = 20;
+			SaveData.hero.items[(int)ItemName.Apple].ammo = 10;
 
 			SaveData.controls.primary = ItemName.Bo;
 
