@@ -320,8 +320,8 @@ public class HUDManager : MonoBehaviour
 			float lifeMax = playerScript.GetLifeMax();
 			Action playerAction = playerScript.action;
 			GameObject playerActionObject = playerScript.actionObject;
-			float forceMax = playerScript.GetClimbForce();
-			float forceMaxMax = playerScript.GetClimbForceMax();
+			float force = playerScript.GetClimbForce();
+			float forceMax = playerScript.GetClimbForceMax();
 			
 			if( GameManager.GetInGameState() == GameManager.InGameState.Cutscene ){
 				NotificationManager.Get().DisplayCutSceneHelp();
@@ -341,7 +341,7 @@ public class HUDManager : MonoBehaviour
 			}
 			GUI.color = Color.white;
 			DrawTexture(0.07f, 0.045f, 0.08f, 0.01f, barBackgroundTex);
-			DrawTexture(0.07f, 0.045f, 0.08f*forceMax/forceMaxMax, 0.01f, forceTex);
+			DrawTexture(0.07f, 0.045f, 0.08f*force/forceMax, 0.01f, forceTex);
 			
 			DrawTexture(0.85f, 0.01f, 0.14f, 0.06f, backgroundTex);
 			DrawTextureCenter(0.9f, 0.039f, 0.025f, primaryCircle);
