@@ -636,35 +636,35 @@ public class HUDManager : MonoBehaviour
 				padIdMax = 6;
 				float buttonX = 0.1f*w;
 				float buttonY = 0.5f*h;
-				List<LinkMenuItem> items2 = new List<LinkMenuItem>();
-				items2.Add( new LinkMenuItem("linkMissions", MenuSaveData.Menu.Messages) );
-				items2.Add( new LinkMenuItem("linkInventory", MenuSaveData.Menu.Inventory) );
-				items2.Add( new LinkMenuItem("linkMaps", MenuSaveData.Menu.Map) );
+				List<LinkMenuItem> menuItems = new List<LinkMenuItem>();
+				menuItems.Add( new LinkMenuItem("linkMissions", MenuSaveData.Menu.Messages) );
+				menuItems.Add( new LinkMenuItem("linkInventory", MenuSaveData.Menu.Inventory) );
+				menuItems.Add( new LinkMenuItem("linkMaps", MenuSaveData.Menu.Map) );
 				if(SaveData.story.ContainsKey("animals"))
 				{
-					items2.Add( new LinkMenuItem("linkAnimals", MenuSaveData.Menu.Animals) );
+					menuItems.Add( new LinkMenuItem("linkAnimals", MenuSaveData.Menu.Animals) );
 				}
 				if(SaveData.story.ContainsKey("flowers"))
 				{
-					items2.Add( new LinkMenuItem("linkFlowers", MenuSaveData.Menu.Flowers) );
+					menuItems.Add( new LinkMenuItem("linkFlowers", MenuSaveData.Menu.Flowers) );
 				}
 				if(SaveData.story.ContainsKey("paintings"))
 				{
-					items2.Add( new LinkMenuItem("linkPaintings", MenuSaveData.Menu.Paintings) );
+					menuItems.Add( new LinkMenuItem("linkPaintings", MenuSaveData.Menu.Paintings) );
 				}
-				padIdMax = items2.Count;
+				padIdMax = menuItems.Count;
 				
 				string helpText = string.Empty;
 				for(int i=0; i<padIdMax; i++)
 				{
 					if( Utils.PadButton( new Rect(buttonX, buttonY+stepHeight*i*h, buttonWidth*w, buttonHeight*h), 
-								globalLocalization.GetLine(items2[i].localisationLine), i, padId, click))
+								globalLocalization.GetLine(menuItems[i].localisationLine), i, padId, click))
 					{
-						SaveData.menu.linkCurrentMenu = items2[i].menu;
+						SaveData.menu.linkCurrentMenu = menuItems[i].menu;
 					}
 					if(padId == i)
 					{
-						helpText = globalLocalization.GetLine(items2[i].localisationLine + "Help");
+						helpText = globalLocalization.GetLine(menuItems[i].localisationLine + "Help");
 					}
 				}
 				
