@@ -119,11 +119,11 @@ public class MenuManager : MonoBehaviour {
             {
                 Debug.Log("slot" + i + " is OK");
                 SaveDisplayData data = GetSaveDisplayData();
-                WWW som = new WWW("file://slot" + i + saveExtension + ".png");
+                WWW www = new WWW("file://slot" + i + saveExtension + ".png");
 
-                yield return som;
-                data.screenshot = som.texture;
-                som.Dispose();
+                yield return www;
+                data.screenshot = www.texture;
+                www.Dispose();
                 saves.Add(data);
             }
             else
