@@ -337,10 +337,10 @@ public class scene020_aqualumsContest : MonoBehaviour
 	
 	private void OnGUI()
 	{
-		int ScreenHeight = Screen.width;
-		int ScreenWidth = Screen.height;
+		int screenWidth = Screen.width;
+		int screenHeight = Screen.height;
 		
-		float fontFactor = MasterManager.fontFactor * ScreenWidth;
+		float fontFactor = MasterManager.fontFactor * screenHeight;
 		GUI.skin = skin;
 		int oldFontSize = GUI.skin.label.fontSize;
 		Color oldColor = GUI.skin.label.normal.textColor;
@@ -362,7 +362,7 @@ public class scene020_aqualumsContest : MonoBehaviour
 		
 		GUI.depth = 7;
 		GUI.skin.label.normal.textColor = new Color(1f, 1f, 1f,alphaTitle);
-		Utils.OutlinedLabel(new Rect(0.17f * ScreenHeight, 0.10f * ScreenHeight, 0.8f * ScreenHeight, 0.8f * ScreenHeight), "End of Chapter 1");
+		Utils.OutlinedLabel(new Rect(0.17f * screenWidth, 0.10f * screenWidth, 0.8f * screenWidth, 0.8f * screenWidth), "End of Chapter 1");
 	
 		
 		GUI.skin.label.normal.textColor = oldColor;
