@@ -51,7 +51,7 @@ public class scene020_aqualumsContest : MonoBehaviour
 		if (!camera0) 
 		{
 			camera0 = Utils.Instantiate(Resources.Load("Prefabs/Utils/cutSceneCamera")).camera;
-			camera0.transform.parent = (GameObject.Find("aqualums").transform);
+			camera0.transform.parent = GameObject.Find("aqualums").transform;
 		}
 		
 		GameManager.SetCutSceneInGameState();	
@@ -101,19 +101,19 @@ public class scene020_aqualumsContest : MonoBehaviour
 	private IEnumerator GirlsSpawn() 
 	{
 		girls.Add(Utils.Instantiate("Prefabs/Characters/Lia/liaCosplay1Cutscene"));
-		girls[girls.Count-1].transform.parent = (GameObject.Find("aqualums").transform);	
+		girls[girls.Count-1].transform.parent = GameObject.Find("aqualums").transform;	
 		girls[girls.Count-1].GetComponent<CutsceneIA>().SetPath(new string[]{"frameGirl0","frameGirl1","frameGirl2","frameGirl4","frameGirlF1"});
 		
 		yield return new WaitForSeconds(1.5f);
 		
 		girls.Add(Utils.Instantiate("Prefabs/Characters/Lia/liaCosplay2Cutscene"));
-		girls[girls.Count-1].transform.parent = (GameObject.Find("aqualums").transform);
+		girls[girls.Count-1].transform.parent = GameObject.Find("aqualums").transform;
 		girls[girls.Count-1].GetComponent<CutsceneIA>().SetPath(new string[]{"frameGirl0","frameGirl1","frameGirl2","frameGirl4","frameGirlF2"});
 		
 		yield return new WaitForSeconds(1.5f);
 		
 		girls.Add(Utils.Instantiate("Prefabs/Characters/Lia/liaCosplay3Cutscene"));
-		girls[girls.Count-1].transform.parent = (GameObject.Find("aqualums").transform);
+		girls[girls.Count-1].transform.parent = GameObject.Find("aqualums").transform;
 		girls[girls.Count-1].GetComponent<CutsceneIA>().SetPath(new string[]{"frameGirl0","frameGirl1","frameGirl2","frameGirl4","frameGirlF3"});
 	}
 	
@@ -231,7 +231,7 @@ public class scene020_aqualumsContest : MonoBehaviour
 	{
 		pirates.Add(Utils.Instantiate("Prefabs/Characters/Pirate/pirateCutscene","framePirate1"));
 		GameObject bag = Utils.Instantiate("Prefabs/Items/pirateBag");
-		pirates[pirates.Count-1].transform.parent = (GameObject.Find("aqualums").transform);
+		pirates[pirates.Count-1].transform.parent = GameObject.Find("aqualums").transform;
 		Transform hand = pirates[pirates.Count-1].transform.Find("pirate/Armature/root/spine1/spine2/spine3/shoulder_r/upperArm_r/lowerArm_r/hand_r/handWeapon");
 		
 		bag.transform.parent = hand;
@@ -251,7 +251,7 @@ public class scene020_aqualumsContest : MonoBehaviour
 
 	private void Scene020HeroRuns() 
 	{
-		player.transform.parent = (GameObject.Find("aqualums").transform);	
+		player.transform.parent = GameObject.Find("aqualums").transform;	
 		player.animation.Play("scene020_heroRuns");
 	}
 
@@ -286,7 +286,7 @@ public class scene020_aqualumsContest : MonoBehaviour
 	
 	private void Scene020PlayerStartsRunning() 
 	{
-		player.transform.parent = (playerParent);	
+		player.transform.parent = playerParent;	
 		player.animation.Play("scene000_heroRuns");
 	}
 	
@@ -314,7 +314,7 @@ public class scene020_aqualumsContest : MonoBehaviour
 
 	public void Scene020End() 
 	{
-		player.transform.parent = (playerParent);	
+		player.transform.parent = playerParent;	
 		player.transform.position = playerPos;
 		player.transform.rotation = playerRot;
 		player.GetComponentInChildren<Animator>().SetInteger("CutsceneAnim",0);
