@@ -73,7 +73,7 @@ public class Speaker : MonoBehaviour {
 		global.transform.localScale = Vector3.zero;
 		global.transform.localPosition = localOffset;
 
-		bubble = Utils.Instantiate((Object) bubble);
+		bubble = Utils.Instantiate(bubble);
 		bubble.transform.parent = global.transform;
 		bubble.transform.localScale = new Vector3(2f, 1f, 1f);
 		bubble.transform.localPosition = Vector3.zero;
@@ -107,7 +107,7 @@ public class Speaker : MonoBehaviour {
 
 			Sentence sentence = sentences[0];
 
-			Color32 color = (Color32) sentence.color;
+			Color32 color = sentence.color;
 			string colorParam = color.r.ToString("x2") + color.g.ToString("x2") + color.b.ToString("x2") + color.a.ToString("x2");
 			textMesh.text = "<color=\"#" + colorParam + "\">" + sentence.words + "</color>";
 			bubble.transform.localScale = new Vector3(0.25f * sentence.words.Length, 1f, 1f);
