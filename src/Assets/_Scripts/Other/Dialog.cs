@@ -240,7 +240,7 @@ public class Dialog  {
         }
         if (GetCurrentKey() == "masterJoshTutorialSelect")
         {
-            if (!SaveData.hero.items[1].enabled)
+            if (!SaveData.hero.items[(int)ItemName.Bo].enabled)
             {
                 answerKeys.Add("tutorialBo");
                 answerNexts.Add("tutorialBoGo");

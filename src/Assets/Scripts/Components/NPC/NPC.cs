@@ -84,7 +84,7 @@ public class NPC : MonoBehaviour {
 				return "masterJoshNothing";
 			}
 
-			if (!SaveData.hero.items[1].enabled) {
+			if (!SaveData.hero.items[(int)ItemName.Bo].enabled) {
 				return "masterJoshTutorialSelect";
 			} else {
 				return "masterJoshNoMoreToLearn";
