@@ -22,8 +22,8 @@ public class Dialog  {
 	public void LoadFromString(string dialogString) {
 		List<string> lines = new List<string>(dialogString.Split(new char[]{'\n'}));
 		lines.RemoveAt(0);
-		foreach(string line2 in lines) {
-			string[] splitLine = line2.Split(new char[]{'\t'});
+		foreach(string line in lines) {
+			string[] splitLine = line.Split(new char[]{'\t'});
 			string key = splitLine[0];
 			List<string> values =new List<string>(splitLine);
 			values.RemoveAt(0);
