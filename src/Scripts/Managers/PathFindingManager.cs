@@ -18,18 +18,18 @@ public class PathFindingManager : MonoBehaviour {
 		TextAsset graphList = (TextAsset)Resources.Load ("NavGraphs/graphList");
 		List<string> ls = new List<string>(graphList.text.Split(new char[] {'\n'}));
 
-		for(int td = 0; td < ls.Count; td++) {
-			if(ls[td] == string.Empty) {
+		for(int i = 0; i < ls.Count; i++) {
+			if(ls[i] == string.Empty) {
 				continue;
 			}
 			
-			Debug.Log("Checking graph list "+ls[td]);
-			TextAsset graph = (TextAsset)Resources.Load ("NavGraphs/"+ls[td]);
+			Debug.Log("Checking graph list "+ls[i]);
+			TextAsset graph = (TextAsset)Resources.Load ("NavGraphs/"+ls[i]);
 			if(graph != null) {
-				graphs.Add(ls[td], graph);
+				graphs.Add(ls[i], graph);
 			}
 			else {
-				Debug.LogError("Impossible to load graph "+ls[td]);
+				Debug.LogError("Impossible to load graph "+ls[i]);
 			}
 		}
 	}
