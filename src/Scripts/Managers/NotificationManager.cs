@@ -119,8 +119,8 @@ public class NotificationManager : MonoBehaviour {
 		}
 	}
 	private float DrawIconHelpBox(float x, float y, float bh, Texture2D img, float scale, string text) {
-		int i = Screen.height;
-		float l = text.Length * 0.018f * i;
+		int h = Screen.height;
+		float l = text.Length * 0.018f * h;
 		float iw = bh * scale;
 		float r = (Screen.width) * 0.01f;
 
@@ -135,8 +135,8 @@ public class NotificationManager : MonoBehaviour {
 	}
 
 	private float DrawDoubleIconHelpBox(float x, float y, float bh, Texture2D img, Texture2D img2, float scale, float scale2, string text) {
-		int i = Screen.height;
-		float l = text.Length * 0.018f * i;
+		int h = Screen.height;
+		float l = text.Length * 0.018f * h;
 		float iw = bh * scale;
 		float iw2 = bh * scale2;
 
