@@ -19,8 +19,7 @@ public class SaveLoadManager : MonoBehaviour
         if (go == null) {
             go = (GameObject)Instantiate(Resources.Load ("Prefabs/Utils/Managers/saveLoadManager"));
         }
-        SaveLoadManager g = go.GetComponent<SaveLoadManager>();
-        return g;
+        return go.GetComponent<SaveLoadManager>();
     }
 
     //Call Manually to Save
