@@ -44,10 +44,10 @@ public class StoryManager : MonoBehaviour
 		if (gos.Length >= 1)
 			last = gos [0];
 		foreach (GameObject go in gos) {
-			if (go.transform.parent && (go.transform.parent).name.Contains (Application.loadedLevelName)) {
+			if (go.transform.parent && go.transform.parent.name.Contains (Application.loadedLevelName)) {
 				if (from != null && from != string.Empty && go.name.Contains (from)) {
 					return go.transform;
-				} else if ((go.name).Split ('_').Length == 1) {
+				} else if (go.name.Split ('_').Length == 1) {
 					last = go;
 				}
 			}
