@@ -86,29 +86,29 @@ public class PickableItem : MonoBehaviour {
 			}
 
 			if(nameItem == "regenFruit") {
-				SaveData.hero.items[6].ammo++;
-				SaveData.hero.items[6].ammo = Mathf.Clamp(SaveData.hero.items[6].ammo, 0, 20);
+				SaveData.hero.items[(int)ItemName.RegenFruit].ammo++;
+				SaveData.hero.items[(int)ItemName.RegenFruit].ammo = Mathf.Clamp(SaveData.hero.items[(int)ItemName.RegenFruit].ammo, 0, 20);
 			}
 			
 			if(nameItem == "apple") {
 				SaveData.hero.EnableItem(ItemName.Apple);
-				SaveData.hero.items[9].ammo++;
-				SaveData.hero.items[9].ammo = Mathf.Clamp(SaveData.hero.items[9].ammo, 0, 10);
+				SaveData.hero.items[(int)ItemName.Apple].ammo++;
+				SaveData.hero.items[(int)ItemName.Apple].ammo = Mathf.Clamp(SaveData.hero.items[(int)ItemName.Apple].ammo, 0, 10);
 			}
 
 			if(nameItem == "arrows") {
-				SaveData.hero.items[2].ammo += 5;
-				SaveData.hero.items[2].ammo = Mathf.Clamp(SaveData.hero.items[2].ammo, 0, 100);
+				SaveData.hero.items[(int)ItemName.Arrow].ammo += 5;
+				SaveData.hero.items[(int)ItemName.Arrow].ammo = Mathf.Clamp(SaveData.hero.items[(int)ItemName.Arrow].ammo, 0, 100);
 			}
 			
 			if(nameItem == "bomb") {
-				SaveData.hero.items[5].ammo++;
-				SaveData.hero.items[5].ammo = Mathf.Clamp(SaveData.hero.items[5].ammo, 0, 20);
+				SaveData.hero.items[(int)ItemName.Bomb].ammo++;
+				SaveData.hero.items[(int)ItemName.Bomb].ammo = Mathf.Clamp(SaveData.hero.items[(int)ItemName.Bomb].ammo, 0, 20);
 			}
 			
 			if(nameItem == "magneticArrow") {
-				SaveData.hero.items[8].ammo += 5;
-				SaveData.hero.items[8].ammo = Mathf.Clamp(SaveData.hero.items[8].ammo, 0, 100);
+				SaveData.hero.items[(int)ItemName.MagneticArrow].ammo += 5;
+				SaveData.hero.items[(int)ItemName.MagneticArrow].ammo = Mathf.Clamp(SaveData.hero.items[(int)ItemName.MagneticArrow].ammo, 0, 100);
 			}
 
 			if(nameItem == "bo") {
